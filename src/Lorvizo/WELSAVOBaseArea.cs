@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace MelmeNix.Lorvizo
+{
+    public class WELSAVOBaseArea
+    {
+        public string VisualAreaTypeName { get; set; }
+        public List<WELSAVOAdorner> Adorner { get; set; }
+    }
+}

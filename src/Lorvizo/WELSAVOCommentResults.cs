@@ -1,0 +1,7 @@
+namespace MelmeNix.Lorvizo
+{
+    public class WELSAVOCommentResults
+    {
+        public WELSAVOVisual Visual { get; set; }
+    }
+}

@@ -1,0 +1,89 @@
+using System.Collections.Concurrent;
+
+namespace MelmeNix.Notification
+{
+    /// <summary>
+    /// Single process-wide queue that decouples the RPC thread receiving notifications from the
+    /// handlers.
+    /// </summary>
+    internal class WELSAVONotificationPool
+    {
+        private static WELSAVONotificationPool? _notificaitonPool;
+        private readonly ConcurrentQueue<WELSAVONotificationArgs?> _welsavoNotificationQueue;
+        private bool _disposed;
+
+        public event EventHandler<WELSAVONotificationArgs?>? NotificationReceived;
+        /// <summary>
+        /// Lazy creation without a lock; concurrent first access may build two instances.
+        /// </summary>
+        public static WELSAVONotificationPool Instance => _notificaitonPool ??= new WELSAVONotificationPool();
+        public WELSAVONotificationPool()
+        {
+            _welsavoNotificationQueue = new ConcurrentQueue<WELSAVONotificationArgs?>();
+        }
+
+        /// <summary>
+        /// Each call starts another drain loop; calling it again without Dispose leaves two loops
+        /// running.
+        /// </summary>
+        public void Initialize()
+        {
+            _disposed = false;
+
+            Task.Run(() =>
+            {
+                while (!_disposed)
+                {
+                    try
+                    {
+                        // Checks _disposed after each dequeue, so an item taken just as disposal
+                        // happens is discarded instead of delivered.
+                        while (_welsavoNotificationQueue.TryDequeue(out var welsavoNotificationArgs) && !_disposed)
+                        {
+                            NotificationReceived?.Invoke(this, welsavoNotificationArgs);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        // One failing handler ends the current drain pass, and the remaining items
+                        // wait for the next pass.
+                        WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(Device.WELSAVODeviceLogCategory.Error, $"WELSAVONotificationPool NotificationReceived Invoke Error, 错误信息：{ex}"));
+                    }
+
+                    // Polling interval: queued items wait up to about 5 ms before delivery.
+                    Thread.Sleep(5);
+                }
+            });
+        }
+
+        public void Enqueue(WELSAVONotificationArgs args)
+        {
+            try
+            {
+                // After Dispose, notifications are dropped until Initialize runs again.
+                if (_disposed)
+                {
+                    return;
+                }
+                _welsavoNotificationQueue.Enqueue(args);
+            }
+            catch (Exception ex)
+            {
+                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(Device.WELSAVODeviceLogCategory.Error, $"WELSAVONotificationPool Enqueue Error, 错误信息：{ex}"));
+            }
+        }
+
+        public void Dispose()
+        {
+            if (!_disposed)
+            {
+                _disposed = true;
+
+                // Pending notifications are discarded, not delivered.
+                while (_welsavoNotificationQueue.TryDequeue(out _))
+                {
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,136 @@
+using System;
+using System.IO;
+using System.Text;
+
+namespace MelmeNix
+{
+    /// <summary>
+    /// Reads the layout WELSAVOStreamWriter writes, using BitConverter's machine byte order. A Read
+    /// that returns fewer bytes than asked is not checked.
+    /// </summary>
+    internal class WELSAVOStreamReader
+    {
+        private readonly Stream _stream;
+
+        public WELSAVOStreamReader(Stream stream)
+        {
+            _stream = stream;
+        }
+
+        /// <summary>
+        /// A zero length prefix reads as null. The writer writes an empty string with length zero
+        /// too, so an empty string comes back as null.
+        /// </summary>
+        public string ReadString()
+        {
+            var length = this.ReadInt();
+            if (length == 0)
+            {
+                return null;
+            }
+            else
+            {
+                var blockBuffer = BufferManagerForWELSAVOStreamReader.Shared.Get(length, BufferValueType.String);
+                _stream.Read(blockBuffer.Buffer, 0, length);
+
+                // Decodes blockBuffer.Size bytes, which is assumed to equal the requested length.
+                // The prefix counts UTF-16 bytes, not characters: "ab" has prefix 4.
+                var value = Encoding.Unicode.GetString(blockBuffer.Buffer, 0, blockBuffer.Size);
+                blockBuffer.Close();
+                return value;
+            }
+
+        }
+
+        public int ReadInt()
+        {
+            var length = 4;
+            var blockBuffer = BufferManagerForWELSAVOStreamReader.Shared.Get(length, BufferValueType.Int);
+            _stream.Read(blockBuffer.Buffer, 0, length);
+
+            var value = BitConverter.ToInt32(blockBuffer.Buffer, 0);
+            blockBuffer.Close();
+            return value;
+        }
+
+        public short ReadShort()
+        {
+            var length = 2;
+            var blockBuffer = BufferManagerForWELSAVOStreamReader.Shared.Get(length, BufferValueType.Short);
+            _stream.Read(blockBuffer.Buffer, 0, length);
+
+            var value = BitConverter.ToInt16(blockBuffer.Buffer, 0);
+            blockBuffer.Close();
+            return value;
+        }
+
+        public long ReadLong()
+        {
+            var length = 8;
+            var blockBuffer = BufferManagerForWELSAVOStreamReader.Shared.Get(length, BufferValueType.Long);
+            _stream.Read(blockBuffer.Buffer, 0, 8);
+
+            var value = BitConverter.ToInt64(blockBuffer.Buffer, 0);
+            blockBuffer.Close();
+            return value;
+        }
+
+        public float ReadFloat()
+        {
+            var length = 4;
+            var blockBuffer = BufferManagerForWELSAVOStreamReader.Shared.Get(length, BufferValueType.Float);
+            _stream.Read(blockBuffer.Buffer, 0, length);
+
+            var value = BitConverter.ToSingle(blockBuffer.Buffer, 0);
+            blockBuffer.Close();
+            return value;
+        }
+
+        public double ReadDouble()
+        {
+            var length = 8;
+            var blockBuffer = BufferManagerForWELSAVOStreamReader.Shared.Get(length, BufferValueType.Double);
+            _stream.Read(blockBuffer.Buffer, 0, length);
+
+            var value = BitConverter.ToDouble(blockBuffer.Buffer, 0);
+            blockBuffer.Close();
+            return value;
+        }
+
+        public bool ReadBool()
+        {
+            var length = 1;
+            var blockBuffer = BufferManagerForWELSAVOStreamReader.Shared.Get(length, BufferValueType.Bool);
+            _stream.Read(blockBuffer.Buffer, 0, length);
+
+            var value = BitConverter.ToBoolean(blockBuffer.Buffer, 0);
+            blockBuffer.Close();
+            return value;
+        }
+
+        /// <summary>
+        /// End of stream gives -1 from ReadByte, which the cast turns into 255.
+        /// </summary>
+        public byte ReadByte()
+        {
+            return (byte)_stream.ReadByte();
+        }
+
+        /// <summary>
+        /// The caller owns the returned buffer and must Close it. A zero length gives null.
+        /// </summary>
+        public BlockBuffer ReadBytes()
+        {
+            var length = this.ReadInt();
+            if (length == 0)
+            {
+                return null;
+            }
+
+            var blockBuffer = BufferManagerForWELSAVOStreamReader.Shared.Get(length, BufferValueType.Bytes);
+            _stream.Read(blockBuffer.Buffer, 0, length);
+
+            return blockBuffer;
+        }
+    }
+}
