@@ -16,5 +16,6 @@ namespace MelmeNix
         Double,
         Bool,
         Bytes,
+        Image,
     }
 }

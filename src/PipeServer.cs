@@ -123,7 +123,11 @@ namespace MelmeNix
                     while (!_cts.IsCancellationRequested && _pipeServer.IsConnected)
                     {
                         //先判断接收到的长度是否是4，确认是否是长度数组
-                        int count = await _pipeServer.ReadAsync(_currentLengthArray, 0, 4, _cts.Token);
+                        int count = await _pipeServer.ReadAtLeastAsync(_currentLengthArray.AsMemory(0, 4), 4, false, _cts.Token);
+                        if (count == 0)
+                        {
+                            break;
+                        }
                         if (count == 4)
                         {
                             int dataLength = BitConverter.ToInt32(_currentLengthArray, 0);
@@ -134,7 +138,7 @@ namespace MelmeNix
                                 {
                                     Array.Resize(ref _currentByteArray, dataLength);
                                 }
-                                count = await _pipeServer.ReadAsync(_currentByteArray, 0, dataLength, _cts.Token);
+                                count = await _pipeServer.ReadAtLeastAsync(_currentByteArray.AsMemory(0, dataLength), dataLength, false, _cts.Token);
                                 if (count == dataLength)
                                 {
                                     DataReceived?.Invoke(this, _currentByteArray);

@@ -15,7 +15,6 @@ using MelmeNix.Vid;
 using MelmeNix.vStation;
 using JsonRpcLite.Network;
 using JsonRpcLite.Rpc;
-using Notification.Receiver.Service;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -235,7 +234,7 @@ namespace MelmeNix
                                             _welsavoProxy.AbnormalCrashed();
                                             _welsavoProxy = null;
                                         }
-                                        MelmeNix.Connect.WELSAVOJsonRpcClient.Stop();
+                                        MelmeNix.WELSAVOJsonRpcClient.Stop();
                                         MelmeNix.Notification.WELSAVONotificationReceiver.Instance.Dispose();
                                         StopProcesses();
                                         WELSAVOAbnormalCrashed?.Invoke(null, EventArgs.Empty);
@@ -369,13 +368,13 @@ namespace MelmeNix
                             _welsavoProxy.ReadyToUpgrade -= OnReadyToUpgrade;
                             _welsavoProxy = null;
                         }
-                        MelmeNix.Connect.WELSAVOJsonRpcClient.Stop();
+                        MelmeNix.WELSAVOJsonRpcClient.Stop();
                         MelmeNix.Notification.WELSAVONotificationReceiver.Instance.Dispose();
                         StopProcesses();
                         break;
                     case WELSAVOPlatform.Android:
                         {
-                            MelmeNix.Connect.WELSAVOJsonRpcClient.Stop();
+                            MelmeNix.WELSAVOJsonRpcClient.Stop();
                             MelmeNix.Notification.WELSAVONotificationReceiver.Instance.Dispose();
                             break;
                         }

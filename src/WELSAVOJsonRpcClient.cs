@@ -15,8 +15,6 @@ using MelmeNix.Vid;
 using MelmeNix.vStation;
 using JsonRpcLite.Network;
 using JsonRpcLite.Rpc;
-using Notification.Receiver.Service;
-using Notification.Sender.Service;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,6 +1,7 @@
 using MelmeNix.AfterSales;
 using MelmeNix.Connect;
 using MelmeNix.Hardware;
+using MelmeNix.Log;
 using MelmeNix.LiveVideo;
 using MelmeNix.Lorvizo;
 using MelmeNix.Teaching;
@@ -37,6 +38,7 @@ namespace MelmeNix
         private WELSAVOTeaching _welsavoTeaching;
         private WELSAVOLorvizo _welsavoLorvizo;
         private WELSAVOTest _welsavoTest;
+        private WELSAVOLog _welsavoLog;
         private WELSAVOAfterSales _welsavoAfterSales;
         private WELSAVOLiveVideoForWindows _welsavoLiveVideoForWindows;
         private WELSAVOLiveVideoForAndroid _welsavoLiveVideoForAndroid;
@@ -65,6 +67,7 @@ namespace MelmeNix
 
             _welsavoTranslator = new WELSAVOTranslator();
             _welsavoTest = new WELSAVOTest();
+            _welsavoLog = new WELSAVOLog();
             _fisvStation = new FISvStation();
 
             // Only the field for the current platform is set; the other platform's field stays
@@ -132,6 +135,16 @@ namespace MelmeNix
         public IFISTest GetWELSAVOTest()
         {
             return _welsavoTest;
+        }
+
+        public IFISLog GetWELSAVOLog()
+        {
+            return _welsavoLog;
+        }
+
+        public IFISUpgrader GetWELSAVOUpgrader()
+        {
+            return _welsavoUpgrader;
         }
 
         public IFISVid GetWELSAVOVid()
@@ -243,6 +256,7 @@ namespace MelmeNix
             DisposeFISvStation();
             DisposeWELSAVOVid();
             DisposeWELSAVOTest();
+            DisposeWELSAVOLog();
             DisposeWELSAVOHardwareDetector();
 
             DisposeAfterSales();
@@ -276,6 +290,7 @@ namespace MelmeNix
             DisposeFISvStation();
             DisposeWELSAVOVid();
             DisposeWELSAVOTest();
+            DisposeWELSAVOLog();
             DisposeWELSAVOHardwareDetector();
 
             DisposeFeatures();
@@ -402,6 +417,11 @@ namespace MelmeNix
         /// </summary>
         private void OnStatusChanged(object sender, DeviceStatus e)
         {
+            if (_welsavoLog != null)
+            {
+                _welsavoLog.IsConnected = e == DeviceStatus.Logon;
+            }
+
             switch (e)
             {
                 case DeviceStatus.Logon:
@@ -668,6 +688,12 @@ namespace MelmeNix
         {
             _welsavoTest?.Dispose();
             _welsavoTest = null;
+        }
+
+        private void DisposeWELSAVOLog()
+        {
+            _welsavoLog?.Dispose();
+            _welsavoLog = null;
         }
 
         private void DisposeWELSAVOHardwareDetector()

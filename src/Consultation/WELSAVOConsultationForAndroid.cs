@@ -81,17 +81,17 @@ namespace MelmeNix.Consultation
 
             MelmeNix.Notification.WELSAVONotificationPool.Instance.NotificationReceived +=OnNotificationReceived;
 
-            _consultationUltrasoundImageFileReader = new FileTransferReader(transferFolderName: "UltrasoundImageImageTransferFolderForConsultation", subFolderName: "ConsultationImageTransferFolder", welsavoFolderName: WELSAVO.UltrasoundMachineInfo?.WELSAVOFolder);
+            _consultationUltrasoundImageFileReader = new FileTransferReader(name: "UltrasoundImageImageTransferFolderForConsultation", parentFolderName: "ConsultationImageTransferFolder", welsavoFolderPath: WELSAVO.UltrasoundMachineInfo?.WELSAVOFolder);
             _consultationUltrasoundImageFileReader.LogMsgThrow +=OnLogMsgThrow;
             _consultationUltrasoundImageFileReader.DataReceived +=OnDataReceived;
             _consultationUltrasoundImageFileReader.StartContinuousRead();
 
-            _consultationUltrasoundCameraFileReader = new FileTransferReader(transferFolderName: "UltrasoundCameraImageTransferFolderForConsultation", subFolderName: "ConsultationImageTransferFolder", welsavoFolderName: WELSAVO.UltrasoundMachineInfo?.WELSAVOFolder);
+            _consultationUltrasoundCameraFileReader = new FileTransferReader(name: "UltrasoundCameraImageTransferFolderForConsultation", parentFolderName: "ConsultationImageTransferFolder", welsavoFolderPath: WELSAVO.UltrasoundMachineInfo?.WELSAVOFolder);
             _consultationUltrasoundCameraFileReader.LogMsgThrow +=OnLogMsgThrow;
             _consultationUltrasoundCameraFileReader.DataReceived +=OnDataReceived;
             _consultationUltrasoundCameraFileReader.StartContinuousRead();
 
-            _consultationLocalVideoFileReader = new FileTransferReader(transferFolderName: "LocalVideoImageTransferFolderForConsultation", subFolderName: "ConsultationImageTransferFolder", welsavoFolderName: WELSAVO.UltrasoundMachineInfo?.WELSAVOFolder);
+            _consultationLocalVideoFileReader = new FileTransferReader(name: "LocalVideoImageTransferFolderForConsultation", parentFolderName: "ConsultationImageTransferFolder", welsavoFolderPath: WELSAVO.UltrasoundMachineInfo?.WELSAVOFolder);
             _consultationLocalVideoFileReader.LogMsgThrow +=OnLogMsgThrow;
             _consultationLocalVideoFileReader.DataReceived +=OnDataReceived;
             _consultationLocalVideoFileReader.StartContinuousRead();
@@ -1072,7 +1072,7 @@ namespace MelmeNix.Consultation
             {
                 // The reader name ends with the user id, which OnDataReceived relies on to find
                 // the matching remote image.
-                var fileReader = new FileTransferReader(transferFolderName: "RemoteVideoImageTransferFolderForConsultation_" + imageSize.UserId, subFolderName: "ConsultationImageTransferFolder", welsavoFolderName: WELSAVO.UltrasoundMachineInfo?.WELSAVOFolder);
+                var fileReader = new FileTransferReader(name: "RemoteVideoImageTransferFolderForConsultation_" + imageSize.UserId, parentFolderName: "ConsultationImageTransferFolder", welsavoFolderPath: WELSAVO.UltrasoundMachineInfo?.WELSAVOFolder);
 
                 //尝试将文件reader添加到列表中 如果列表中已经存在 将抛出异常
                 if (!_remoteVideoFileReaderList.TryAdd(imageSize.UserId, fileReader))

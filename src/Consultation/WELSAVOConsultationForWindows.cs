@@ -884,7 +884,7 @@ namespace MelmeNix.Consultation
                 _remoteImageList.TryAdd(remoteImage.UserId, new WELSAVOConsultationVideoFrameData()
                 {
                     ConsultationMemberInfo = _consultaitonMemberList.FirstOrDefault(x => x.Id == remoteImage.UserId),
-                    VideoFrameData = new WELSAVOVideoFrameData(remoteImage.Width, remoteImage.Height),
+                    VideoFrameData = new WELSAVOVideoFrameData(remoteImage.Width, remoteImage.Height, null),
                 });
             }
 

@@ -37,6 +37,7 @@ namespace MelmeNix.Consultation
         /// </summary>
         Expired = 8,
         Qualified = 9,
-        UnQualified = 10
+        UnQualified = 10,
+        Ignored = 11
     }
 }

@@ -1,3 +1,4 @@
+using MelmeNix.Hardware;
 using System.Collections.Generic;
 
 namespace MelmeNix.LiveVideo
@@ -10,15 +11,15 @@ namespace MelmeNix.LiveVideo
     {
         public bool CameraPreviewEnabled { get; set; }
         public WELSAVOLiveChannelCategory CurrentLiveChannelCategory { get; set; }
-        public IEnumerable<WELSAVOVideoDeviceInfo> VideoDeviceInfoList { get; set; }
+        public IEnumerable<WELSAVOCameraInfo> VideoDeviceInfoList { get; set; }
         public WELSAVORainbowImageDetectConfig RainbowImageDetectConfig { get; set; }
-        public WELSAVOMicDeviceInfo MicDeviceInfo { get; set; }
+        public WELSAVOMicInfo MicDeviceInfo { get; set; }
 
         public CameraSettingForSonopost(bool cameraPreviewEnabled,
             WELSAVOLiveChannelCategory currentLiveChannelCategory,
-            IEnumerable<WELSAVOVideoDeviceInfo> videoDeviceInfoList,
+            IEnumerable<WELSAVOCameraInfo> videoDeviceInfoList,
             WELSAVORainbowImageDetectConfig rainbowImageDetectConfig,
-            WELSAVOMicDeviceInfo micInfo)
+            WELSAVOMicInfo micInfo)
         {
             CameraPreviewEnabled = cameraPreviewEnabled;
             CurrentLiveChannelCategory = currentLiveChannelCategory;

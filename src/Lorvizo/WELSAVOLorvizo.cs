@@ -1,6 +1,6 @@
 using System.Reflection;
 using MelmeNix.Notification;
-using ILorvizoService = MelmeNix.Lorvizo.WELSAVOJsonRpc.ILorvizoService;
+using ILorvizoService = MelmeNix.Lorvizo.ILorvizoService;
 
 namespace MelmeNix.Lorvizo
 {
@@ -39,7 +39,7 @@ namespace MelmeNix.Lorvizo
             }
             catch (Exception ex)
             {
-                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(Device.WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
+                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
                 // Null here means the upload failed; a caller cannot tell a failure apart from a
                 // null result returned by the service.
                 return null;
@@ -54,7 +54,7 @@ namespace MelmeNix.Lorvizo
             }
             catch (Exception ex)
             {
-                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(Device.WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
+                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
             }
         }
         
@@ -66,7 +66,7 @@ namespace MelmeNix.Lorvizo
             }
             catch (Exception ex)
             {
-                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(Device.WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
+                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
             }
         }
 
@@ -78,7 +78,7 @@ namespace MelmeNix.Lorvizo
             }
             catch (Exception ex)
             {
-                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(Device.WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
+                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
             }
 
             // Reached only after an exception was logged.
@@ -93,7 +93,7 @@ namespace MelmeNix.Lorvizo
             }
             catch (Exception ex)
             {
-                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(Device.WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
+                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
             }
         }
 
@@ -134,7 +134,7 @@ namespace MelmeNix.Lorvizo
             }
             catch (Exception ex)
             {
-                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(Device.WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
+                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
             }
         }
 
@@ -151,7 +151,7 @@ namespace MelmeNix.Lorvizo
             }
             catch (Exception ex)
             {
-                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(Device.WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
+                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
                 return false;
             }
         }
@@ -164,7 +164,7 @@ namespace MelmeNix.Lorvizo
             }
             catch (Exception ex)
             {
-                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(Device.WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
+                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
                 // Failure returns an empty list, so callers cannot tell an error from no exams.
                 return new List<FISvCloudExamInfo>();
             }
@@ -184,7 +184,7 @@ namespace MelmeNix.Lorvizo
             }
             catch (Exception ex)
             {
-                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(Device.WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
+                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
                 return false;
             }
         }
@@ -239,7 +239,7 @@ namespace MelmeNix.Lorvizo
             }
             catch (Exception ex)
             {
-                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(Device.WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
+                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod()!.DeclaringType!.Name}.{MethodBase.GetCurrentMethod()!.Name}, 错误信息：{ex}"));
                 return null;
             }
             finally
@@ -272,7 +272,7 @@ namespace MelmeNix.Lorvizo
 
     public class FISvCloudExamInfo
     {
-        public FISvCloudExamInfo(WELSAVOPatientScanInfo patientScanInfo, WELSAVOExamPairInfo examPairInfo, WELSAVORecordStatus recordStatus)
+        public FISvCloudExamInfo(WELSAVOPatientScanInfo patientScanInfo, WELSAVOExamPairInfo examPairInfo, WELSAVORecordStatus? recordStatus)
         {
             PatientScanInfo = patientScanInfo;
             ExamPairInfo = examPairInfo;

@@ -47,7 +47,7 @@ namespace MelmeNix.Notification
                     {
                         // One failing handler ends the current drain pass, and the remaining items
                         // wait for the next pass.
-                        WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(Device.WELSAVODeviceLogCategory.Error, $"WELSAVONotificationPool NotificationReceived Invoke Error, 错误信息：{ex}"));
+                        WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"WELSAVONotificationPool NotificationReceived Invoke Error, 错误信息：{ex}"));
                     }
 
                     // Polling interval: queued items wait up to about 5 ms before delivery.
@@ -69,7 +69,7 @@ namespace MelmeNix.Notification
             }
             catch (Exception ex)
             {
-                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(Device.WELSAVODeviceLogCategory.Error, $"WELSAVONotificationPool Enqueue Error, 错误信息：{ex}"));
+                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"WELSAVONotificationPool Enqueue Error, 错误信息：{ex}"));
             }
         }
 

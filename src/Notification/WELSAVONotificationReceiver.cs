@@ -1,4 +1,3 @@
-using MelmeNix.Notification.WELSAVOJsonRpc;
 using JsonRpcLite.Network;
 using JsonRpcLite.Rpc;
 

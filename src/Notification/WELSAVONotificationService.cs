@@ -172,7 +172,7 @@ namespace MelmeNix.Notification
             {
                 // A JSON error leaves Params as the raw value and still lets the notification be
                 // delivered.
-                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(Device.WELSAVODeviceLogCategory.Error, $"WELSAVONotificationService Deserialize Error, 错误信息：{ex}"));
+                WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"WELSAVONotificationService Deserialize Error, 错误信息：{ex}"));
                 return notificationReceivedArgs;
             }
         }

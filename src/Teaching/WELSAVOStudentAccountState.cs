@@ -32,6 +32,7 @@ namespace MelmeNix.Teaching
         /// <summary>
         /// 未知
         /// </summary>
-        Unknown = 6
+        Unknown = 6,
+        ForceLogout = 7
     }
 }

@@ -1,12 +1,5 @@
 namespace MelmeNix.Vid
 {
-    public interface IFISVidValue
-    {
-        WELSAVOValueType Type { get; }
-
-        object GetValue();
-    }
-
     public abstract class WELSAVOVidValueElement<T> : IFISVidValue
     {
         public T Value { get; protected set; }

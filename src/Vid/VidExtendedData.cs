@@ -1,4 +1,3 @@
-using MelmeNix.Serialization;
 using System;
 using System.Collections.Generic;
 

@@ -1,0 +1,9 @@
+namespace MelmeNix.AfterSales
+{
+    /// <summary>
+    /// Marks the host's task that serves WELSAVORemoteMaintenanceType.RunExecuteApi requests.
+    /// </summary>
+    public interface IRunExecuteApiTask : IFISAfterSalesTask
+    {
+    }
+}
