@@ -1,0 +1,19 @@
+// Stand-in for the helper process WELSAVO.exe, written for this project: its own service.
+using System.Text.Json;
+using MelmeNix.Notification;
+
+namespace WELSAVOStandIn
+{
+    public partial class StandInService : IStandInService
+    {
+        public void Notify(int notificationType, string paramsJson)
+        {
+            Host.Notify((WELSAVONotificationType)notificationType, paramsJson == null ? null : JsonDocument.Parse(paramsJson).RootElement);
+        }
+
+        public string[] Recorded(string key)
+        {
+            return Host.Recorded(key);
+        }
+    }
+}
