@@ -162,7 +162,10 @@ namespace MelmeNix
                         {
                             _pipeClient.Write(lengthBytes, 0, lengthBytes.Length);
                             _pipeClient.Write(bytes, 0, bytes.Length);
-                            _pipeClient.WaitForPipeDrain();
+                            if (OperatingSystem.IsWindows())
+                            {
+                                _pipeClient.WaitForPipeDrain();
+                            }
                         }
                         
                     }
@@ -173,7 +176,10 @@ namespace MelmeNix
                         {
                             _pipeClient.Write(lengthBytes, 0, lengthBytes.Length);
                             _pipeClient.Write(bytes, 0, bytes.Length);
-                            _pipeClient.WaitForPipeDrain();
+                            if (OperatingSystem.IsWindows())
+                            {
+                                _pipeClient.WaitForPipeDrain();
+                            }
                         }
                     }
                 }
