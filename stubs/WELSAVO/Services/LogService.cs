@@ -1,27 +1,37 @@
+// Stand-in for the helper process WELSAVO.exe, written for this project: its LogService.
 using MelmeNix;
-using MelmeNix.AfterSales;
-using MelmeNix.Connect;
-using MelmeNix.Consultation;
-using MelmeNix.Hardware;
-using MelmeNix.LiveVideo;
 using MelmeNix.Log;
-using MelmeNix.Lorvizo;
-using MelmeNix.Teaching;
-using MelmeNix.Test;
-using MelmeNix.Translator;
-using MelmeNix.Upgrade;
-using MelmeNix.Vid;
-using MelmeNix.Vid.TransVid;
-using MelmeNix.vStation;
+
+namespace WELSAVOStandIn
+{
+    public partial class StandInData
+    {
+        public WELSAVOUploadLogRule UploadLogRule { get; set; }
+    }
+}
 
 namespace WELSAVOStandIn.Services
 {
-    /// <summary>The helper's LogService (not yet served: every call fails).</summary>
+    /// <summary>Gives the log rule of its data file and keeps the machine's log files sent to it.</summary>
     public class LogService : ILogService
     {
-        public bool UploadLogFiles(IEnumerable<string> logPaths) => throw new NotSupportedException();
+        /// <summary>Copies the files into its own store when all of them exist.</summary>
+        public bool UploadLogFiles(IEnumerable<string> logPaths)
+        {
+            var paths = logPaths.ToList();
+            if (!paths.All(File.Exists))
+            {
+                return false;
+            }
+            var folder = Directory.CreateDirectory(Path.Combine(Host.Folder, "UploadedLogs")).FullName;
+            foreach (var path in paths)
+            {
+                File.Copy(path, Path.Combine(folder, Path.GetFileName(path)), true);
+            }
+            return true;
+        }
 
-        public WELSAVOUploadLogRule GetUploadLogRule() => throw new NotSupportedException();
+        public WELSAVOUploadLogRule GetUploadLogRule() => Host.Data.UploadLogRule;
 
         public MelmeNix.Consultation.WELSAVOResultInfoDTO WriteLogFromFlutter(WELSAVOLogEventArgs welsavoLogEventArgs) => throw new NotSupportedException();
     }

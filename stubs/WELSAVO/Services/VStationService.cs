@@ -1,38 +1,77 @@
-using MelmeNix;
-using MelmeNix.AfterSales;
-using MelmeNix.Connect;
-using MelmeNix.Consultation;
-using MelmeNix.Hardware;
-using MelmeNix.LiveVideo;
-using MelmeNix.Log;
+// Stand-in for the helper process WELSAVO.exe, written for this project: its VStationService.
+using System.Net.Sockets;
 using MelmeNix.Lorvizo;
-using MelmeNix.Teaching;
-using MelmeNix.Test;
-using MelmeNix.Translator;
-using MelmeNix.Upgrade;
-using MelmeNix.Vid;
-using MelmeNix.Vid.TransVid;
+using MelmeNix.Notification;
 using MelmeNix.vStation;
 
 namespace WELSAVOStandIn.Services
 {
-    /// <summary>The helper's VStationService (not yet served: every call fails).</summary>
+    /// <summary>
+    /// Keeps the vStation the library names and really connects to it on TestConnection; files sent
+    /// are kept in its own store and reported with 200.
+    /// </summary>
     public class VStationService : IVStationService
     {
+        private readonly UploadStore _store = new UploadStore("vStationStore", WELSAVONotificationType.FISvStationVidDataChanged);
+        private string _ipAddress;
+        private string _port;
+        private int _timeout;
+
         public event EventHandler<WELSAVOVidDataChangedEventArgs> vStationVidDataChanged { add { } remove { } }
 
-        public void UpdatevStation(string ipAddress, string port, int timeout) => throw new NotSupportedException();
+        public void UpdatevStation(string ipAddress, string port, int timeout)
+        {
+            (_ipAddress, _port, _timeout) = (ipAddress, port, timeout);
+        }
 
-        public void UploadFiles(IEnumerable<string> filePathList) => throw new NotSupportedException();
+        /// <summary>Connects to ip:port within the timeout (milliseconds).</summary>
+        public bool TestConnection()
+        {
+            if (string.IsNullOrEmpty(_ipAddress) || !int.TryParse(_port, out var port))
+            {
+                return false;
+            }
+            using var client = new TcpClient();
+            try
+            {
+                return client.ConnectAsync(_ipAddress, port).Wait(_timeout > 0 ? _timeout : 3000) && client.Connected;
+            }
+            catch (AggregateException)
+            {
+                return false;
+            }
+        }
 
-        public bool TestConnection() => throw new NotSupportedException();
+        public void UploadFiles(IEnumerable<string> filePathList)
+        {
+            foreach (var filePath in filePathList)
+            {
+                _store.Send(filePath, WELSAVOVidDataChangeType.Added);
+            }
+        }
 
-        public void ReuploadFiles(IEnumerable<string> filePathList) => throw new NotSupportedException();
+        public void ReuploadFiles(IEnumerable<string> filePathList)
+        {
+            foreach (var filePath in filePathList)
+            {
+                _store.Send(filePath, WELSAVOVidDataChangeType.Update);
+            }
+        }
 
-        public void LoadvStationDatas() => throw new NotSupportedException();
+        /// <summary>Reports every file it keeps, as added.</summary>
+        public void LoadvStationDatas()
+        {
+            foreach (var item in _store.Items)
+            {
+                _store.Report(WELSAVOVidDataChangeType.Added, item);
+            }
+        }
 
-        public void DeletevStationData(string filePath) => throw new NotSupportedException();
+        public void DeletevStationData(string filePath) => _store.Delete(filePath);
 
-        public void DisablevStation() => throw new NotSupportedException();
+        public void DisablevStation()
+        {
+            (_ipAddress, _port, _timeout) = (null, null, 0);
+        }
     }
 }
