@@ -30,7 +30,9 @@ public class ConnectTests
         standIn.Connect.StatusChanged += (_, s) => { lock (statuses) statuses.Add(s); };
 
         Assert.Equal(DeviceStatus.WrongAccount, standIn.Logon("nobody", "pass01"));
+        Thread.Sleep(200);
         Assert.Equal(DeviceStatus.WrongPassword, standIn.Logon("device01", "wrong"));
+        Thread.Sleep(200);
         Assert.Null(proxy.GetWELSAVOLorvizo());
 
         Assert.Equal(DeviceStatus.Logon, standIn.Logon());
