@@ -54,7 +54,7 @@ namespace MelmeNix
 
         public void StartContinuousRead()
         {
-            _task = Task.Run(() =>
+            _task = Task.Factory.StartNew(() =>
             {
                 // Polls every 100 ms while idle; ends when cancelled, disposed, or when the
                 // storage folder disappears.
@@ -130,7 +130,7 @@ namespace MelmeNix
                     }
                 }
 
-            }, _cts.Token);
+            }, _cts.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
         }
 
 

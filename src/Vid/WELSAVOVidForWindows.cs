@@ -566,7 +566,7 @@ namespace MelmeNix.Vid
                 }
                 // Received buffers are kept in arrival order on a stack, and GetImage pops the
                 // newest first.
-                _pipeServerReceiveCache[id].Push(e);
+                _pipeServerReceiveCache[id].Push(e.ToArray());
             }
             catch (Exception ex)
             {
