@@ -265,7 +265,7 @@ namespace MelmeNix
                                     WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"错误方法名：{System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name}.{System.Reflection.MethodBase.GetCurrentMethod().Name}, 错误信息：WELSAVO Exe Restarted After Crashed Fail."));
                                 }
                             }
-                        }, _cancellationTokenSource.Token);
+                        }, _cancellationTokenSource.Token, TaskCreationOptions.LongRunning);
                         _checkWELSAVOExeTask.Start();
                         WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Info, "Check WELSAVO Exe Task Start"));
                         // Subscribed last, after the watcher is running, so an upgrade cannot
@@ -374,6 +374,12 @@ namespace MelmeNix
                         break;
                     case WELSAVOPlatform.Android:
                         {
+                            if (_welsavoProxy != null)
+                            {
+                                _welsavoProxy.Dispose();
+                                _welsavoProxy.ReadyToUpgrade -= OnReadyToUpgrade;
+                                _welsavoProxy = null;
+                            }
                             MelmeNix.WELSAVOJsonRpcClient.Stop();
                             MelmeNix.Notification.WELSAVONotificationReceiver.Instance.Dispose();
                             break;

@@ -5,23 +5,8 @@ using MelmeNix.Vid.Visuals;
 namespace MelmeNix.Tests;
 
 /// <summary>J18–J20: image-data files, camera extended data and extended-data conversions, and the handles' rules.</summary>
-public class VidTests : IDisposable
+public class VidTests
 {
-    private readonly int _minWorkers;
-    private readonly int _minPorts;
-
-    /// <summary>
-    /// The test runner holds two pool workers (the test's own thread and one of its own) that a host's
-    /// calling thread would not: give them back for the test, as a host has them.
-    /// </summary>
-    public VidTests()
-    {
-        ThreadPool.GetMinThreads(out _minWorkers, out _minPorts);
-        ThreadPool.SetMinThreads(_minWorkers + 2, _minPorts);
-    }
-
-    public void Dispose() => ThreadPool.SetMinThreads(_minWorkers, _minPorts);
-
     private static readonly WELSAVOAlsarenProbe Probe = new("C5-2", WELSAVOAlsarenProbeType.Convex,
         new WELSAVOAlsarenApplication("abd", "abd-0", "Abdomen", "General", false), 24.5);
 

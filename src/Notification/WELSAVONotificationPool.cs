@@ -30,7 +30,7 @@ namespace MelmeNix.Notification
         {
             _disposed = false;
 
-            Task.Run(() =>
+            Task.Factory.StartNew(() =>
             {
                 while (!_disposed)
                 {
@@ -53,7 +53,7 @@ namespace MelmeNix.Notification
                     // Polling interval: queued items wait up to about 5 ms before delivery.
                     Thread.Sleep(5);
                 }
-            });
+            }, TaskCreationOptions.LongRunning);
         }
 
         public void Enqueue(WELSAVONotificationArgs args)
