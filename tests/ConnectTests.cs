@@ -73,6 +73,9 @@ public class ConnectTests
         WELSAVO.WELSAVOSettingsInfo.TeachingEnabled = true;
         WELSAVO.WELSAVOSettingsInfo.LorvizoEnabled = false;
         WELSAVO.WELSAVOSettingsInfo.DeviceAccount = "device01";
+        var hardware = standIn.Proxy!.GetWELSAVOHardwareDetector();
+        WELSAVO.WELSAVOSettingsInfo.ConsultationConfiguration.ConsultationCameraInfo = hardware.GetCameraList().Last();
+        WELSAVO.WELSAVOSettingsInfo.ConsultationConfiguration.ConsultationMicInfo = hardware.GetMicList().First();
         WELSAVO.SaveSettings();
 
         var file = JsonDocument.Parse(File.ReadAllText(Path.Combine(standIn.Folder, "WELSAVOSettings.json"))).RootElement;
@@ -86,6 +89,9 @@ public class ConnectTests
         var features = JsonDocument.Parse(standIn.Control.Recorded("Features").Last()).RootElement;
         Assert.True(features.GetProperty("TeachingEnabled").GetBoolean());
         Assert.False(features.GetProperty("LorvizoEnabled").GetBoolean());
+
+        Assert.Equal("cam-doc-2", JsonDocument.Parse(standIn.Control.Recorded("ConsultationCamera").Last()).RootElement.GetProperty("Id").GetString());
+        Assert.Equal("mic-1", JsonDocument.Parse(standIn.Control.Recorded("ConsultationMic").Last()).RootElement.GetProperty("Id").GetString());
 
         WELSAVO.SaveSettings();
         Assert.Single(updates);
