@@ -374,6 +374,12 @@ namespace MelmeNix
                         break;
                     case WELSAVOPlatform.Android:
                         {
+                            if (_welsavoProxy != null)
+                            {
+                                _welsavoProxy.Dispose();
+                                _welsavoProxy.ReadyToUpgrade -= OnReadyToUpgrade;
+                                _welsavoProxy = null;
+                            }
                             MelmeNix.WELSAVOJsonRpcClient.Stop();
                             MelmeNix.Notification.WELSAVONotificationReceiver.Instance.Dispose();
                             break;

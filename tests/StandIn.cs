@@ -55,6 +55,9 @@ public sealed class StandIn : IDisposable
     public void StartHelper()
     {
         _androidHelper = Process.Start(new ProcessStartInfo(Path.Combine(Folder, "WELSAVO.exe"), Info.WELSAVOLogPath) { UseShellExecute = false });
+        // A connection made while the helper's HttpListener starts can crash it (the managed
+        // listener accepts before it is fully built), so it is called only once it logs it is up.
+        Assert.True(WaitFor(() => File.Exists(Info.WELSAVOLogPath) && File.ReadAllText(Info.WELSAVOLogPath).Contains("Services up")));
         Assert.True(WaitFor(() =>
         {
             try { Control.Recorded("none"); return true; } catch { return false; }
