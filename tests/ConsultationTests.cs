@@ -201,8 +201,8 @@ public class ConsultationTests
     public void MemberUpdateAndDeleteRuleRemoteFrames(WELSAVOPlatform platform)
     {
         using var t = Consult.Live(platform);
-        Assert.True(t.S.Control.ConsultationMemberChanged(new WELSAVOConsultationMemberInfo { Id = "D02", Name = "Dr. Chen, chief", OperationType = WELSAVOClientMessageOperationType.Update }));
-        t.Take("Member Update D02");
+        WELSAVOConsultationMemberInfo Chen(string name) => new() { Id = "D02", Name = name, OperationType = WELSAVOClientMessageOperationType.Update };
+        Assert.True(t.S.Control.ConsultationMemberChanged(Chen("Dr. Chen, chief")));
         Assert.True(StandIn.WaitFor(() => t.FrameCount("Remote 128x96 D02 Dr. Chen, chief") > 0));
         t.S.Control.Notify(804, "{\"Members\":[{\"Id\":\"D02\",\"OperationType\":2}]}");
         t.Take("Member Delete D02");
@@ -212,6 +212,8 @@ public class ConsultationTests
         Thread.Sleep(500);
         Assert.Equal(remote, t.FrameCount("Remote"));
         Assert.True(t.FrameCount("Local") > local);
+        Assert.True(t.S.Control.ConsultationMemberChanged(Chen("Dr. Chen, back")));
+        Assert.True(StandIn.WaitFor(() => t.FrameCount("Remote 128x96 D02 Dr. Chen, back") > 0));
     }
 
     [Theory, MemberData(nameof(Platforms))]

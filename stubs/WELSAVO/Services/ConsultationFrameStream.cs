@@ -28,8 +28,12 @@ namespace WELSAVOStandIn.Services
 
         public void Start(int width, int height)
         {
-            Stop();
-            var cts = _cts = new CancellationTokenSource();
+            CancellationTokenSource cts;
+            lock (_locker)
+            {
+                _cts?.Cancel();
+                cts = _cts = new CancellationTokenSource();
+            }
             Task.Run(() =>
             {
                 for (var n = 0; !cts.IsCancellationRequested; n++)

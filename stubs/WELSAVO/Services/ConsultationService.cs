@@ -57,6 +57,7 @@ namespace WELSAVOStandIn.Services
     public class ConsultationService : IConsultationService
     {
         private const string LocalPipe = "PipeForConsultationLocalVideoFrameData";
+        private const string RemotePipe = "PipeForConsultationRemoteVideoFrameData_";
         private readonly object _locker = new object();
         private readonly Dictionary<string, ConsultationFrameStream> _streams = new();
         private readonly List<WELSAVOConsultationMemberInfo> _members = new();
@@ -349,25 +350,19 @@ namespace WELSAVOStandIn.Services
             var size = new WELSAVORemoteImageSize(Host.Data.ConsultationVideo.Remote.Width, Host.Data.ConsultationVideo.Remote.Height, userId);
             Host.Notify(WELSAVONotificationType.WELSAVOConsultationAddRemoteVideoPipe, size);
             Host.Notify(WELSAVONotificationType.WELSAVOConsultationRemoteImageSizeChanged, size);
-            Stream(RemotePipe(userId), "RemoteVideoImageTransferFolderForConsultation_" + userId).Start(size.Width, size.Height);
+            Stream(RemotePipe + userId, "RemoteVideoImageTransferFolderForConsultation_" + userId).Start(size.Width, size.Height);
         }
 
-        private static string RemotePipe(string userId) => "PipeForConsultationRemoteVideoFrameData_" + userId;
-
-        private void CloseRemote(string userId)
-        {
-            if (_streams.Remove(RemotePipe(userId), out var stream))
-            {
-                stream.Close();
-            }
-        }
-
-        /// <summary>Back to idle: frames stop; the library's fixed channels stay open, remote ones close.</summary>
+        /// <summary>
+        /// Back to idle: frames stop. The library keeps its local and ultrasound channels open and
+        /// ends the remote ones, so those are let go here too.
+        /// </summary>
         private void EndConsultation()
         {
-            foreach (var member in _members)
+            foreach (var (name, stream) in _streams.Where(s => s.Key.StartsWith(RemotePipe)).ToList())
             {
-                CloseRemote(member.Id);
+                stream.Close();
+                _streams.Remove(name);
             }
             foreach (var stream in _streams.Values)
             {
@@ -406,7 +401,10 @@ namespace WELSAVOStandIn.Services
             }
         }
 
-        /// <summary>A doctor joins (Add), changes (Update) or leaves (Delete) the live session (804); a joining one sends frames.</summary>
+        /// <summary>
+        /// A doctor joins (Add), changes (Update) or leaves (Delete) the live session (804). Frames
+        /// flow while a member is in; its channel stays until the session ends, as the library's does.
+        /// </summary>
         internal bool MemberChanged(WELSAVOConsultationMemberInfo member)
         {
             lock (_locker)
@@ -420,7 +418,7 @@ namespace WELSAVOStandIn.Services
                 if (member.OperationType == WELSAVOClientMessageOperationType.Delete)
                 {
                     _members.RemoveAt(index);
-                    CloseRemote(member.Id);
+                    _streams[RemotePipe + member.Id].Stop();
                 }
                 else if (isAdd)
                 {
