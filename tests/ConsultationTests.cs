@@ -240,52 +240,60 @@ public class ConsultationTests
     {
         private readonly List<string> _events = new();
         private readonly JsonRpcClient _flutterClient = new();
+        private readonly ConcurrentDictionary<string, int> _frames = new();
         public StandIn S { get; }
         public IFISConsultation C { get; }
         public IConsultationService Flutter { get; }
-        private readonly ConcurrentDictionary<string, int> _frames = new();
 
         public Consult(WELSAVOPlatform platform, string? account)
         {
             S = StandIn.Enable(platform);
-            WELSAVO.WELSAVOSettingsInfo.ConsultationEnabled = true;
-            WELSAVO.WELSAVOSettingsInfo.ConsultationConfiguration = new ConsultationConfiguration
+            try
             {
-                ConsultationCameraInfo = new WELSAVOCameraInfo("cam1", "Camera", ["hw-cam1"], []),
-                ConsultationMicInfo = new WELSAVOMicInfo("mic1", "Mic", ["hw-mic1"], 50),
-                ConsultationSpeakerInfo = new WELSAVOSpeakerInfo("spk1", "Speaker", ["hw-spk1"], 50),
-            };
-            WELSAVO.SaveSettings();
-            Assert.Equal(DeviceStatus.Logon, S.Logon());
-            Assert.True(StandIn.WaitFor(() => S.Proxy!.GetWELSAVOConsultation() != null));
-            C = S.Proxy!.GetWELSAVOConsultation();
-            _flutterClient.UseEngine(new JsonRpcHttpClientEngine("http://127.0.0.1:8090/"));
-            Flutter = _flutterClient.CreateProxy<IConsultationService>();
-            C.UserStatusChanged += (_, e) => Add($"Status {e.Status} {e.UserId} {e.IsScanLogin}");
-            C.ConsultationRequestArrived += (_, e) => Add($"Request {Ids(e.ConsultationMemberInfos)}");
-            C.JoinConsultationNotifyArrived += (_, e) => Add($"Join {Ids(e.ConsultationMemberInfos)}");
-            C.RejectConsultationNotifyArrived += (_, e) => Add($"Reject {e.Id}");
-            C.ConsultationMemberChangedNotificationArrived += (_, e) => Add($"Member {e.Members[0].OperationType} {e.Members[0].Id}");
-            C.ConsultationDisconnected += (_, e) => Add($"Disconnected {e}");
-            C.MuteVideoUserListNotifyArrived += (_, e) => Add($"Muted {string.Join(",", e)}");
-            C.EmergencyConsultationRequestArrived += (_, e) => Add($"Emergency {e.Id}");
-            C.ConsultationRecordsChanged += (_, e) => Add($"Records {e.OperationType} {Ids(e.Records.Select(r => r.Id))}$");
-            C.ConsultationRecordUpdated += (_, e) => Add($"Record {e.Id} {e.State}");
-            C.InteractiveBoardInfoArrived += (_, e) => Add($"Board {e.UserId} {e.JsonData}");
-            C.ClearInteractiveBoardArrived += (_, _) => Add("BoardCleared");
-            C.StartWebConsultationEvent += (_, e) => Add($"Web {e}");
-            C.IsShowSoftKeyBoardEvent += (_, e) => Add($"Keyboard {e.IsShow} {e.X}");
-            C.SwitchToFlyinsonoPage += (_, _) => Add("FlyinsonoPage");
-            C.ChangeLiveConsultationEvent += (_, e) => Add($"Room {e.ConsultationId} {e.PatientInfo?.PatientScanInfo?.PatientId}");
-            C.SwitchToLocalPatientEvent += (_, e) => Add($"Patient {e.PatientScanInfo?.PatientId}");
-            C.ConsultationLocalVideoFrameArrived += (_, e) => Frame("Local", e.VideoFrameData, e.ConsultationMemberInfo);
-            C.ConsultationRemoteVideoFrameArrived += (_, e) => Frame("Remote", e.VideoFrameData, e.ConsultationMemberInfo);
-            C.ConsultationUltrasoundImageFrameArrived += (_, e) => Frame("Ultrasound", e, null);
-            C.ConsultationUltrasoundCameraFrameArrived += (_, e) => Frame("Camera", e, null);
-            if (account != null)
+                WELSAVO.WELSAVOSettingsInfo.ConsultationEnabled = true;
+                WELSAVO.WELSAVOSettingsInfo.ConsultationConfiguration = new ConsultationConfiguration
+                {
+                    ConsultationCameraInfo = new WELSAVOCameraInfo("cam1", "Camera", ["hw-cam1"], []),
+                    ConsultationMicInfo = new WELSAVOMicInfo("mic1", "Mic", ["hw-mic1"], 50),
+                    ConsultationSpeakerInfo = new WELSAVOSpeakerInfo("spk1", "Speaker", ["hw-spk1"], 50),
+                };
+                WELSAVO.SaveSettings();
+                Assert.Equal(DeviceStatus.Logon, S.Logon());
+                Assert.True(StandIn.WaitFor(() => S.Proxy!.GetWELSAVOConsultation() != null));
+                C = S.Proxy!.GetWELSAVOConsultation();
+                _flutterClient.UseEngine(new JsonRpcHttpClientEngine("http://127.0.0.1:8090/"));
+                Flutter = _flutterClient.CreateProxy<IConsultationService>();
+                C.UserStatusChanged += (_, e) => Add($"Status {e.Status} {e.UserId} {e.IsScanLogin}");
+                C.ConsultationRequestArrived += (_, e) => Add($"Request {Ids(e.ConsultationMemberInfos)}");
+                C.JoinConsultationNotifyArrived += (_, e) => Add($"Join {Ids(e.ConsultationMemberInfos)}");
+                C.RejectConsultationNotifyArrived += (_, e) => Add($"Reject {e.Id}");
+                C.ConsultationMemberChangedNotificationArrived += (_, e) => Add($"Member {e.Members[0].OperationType} {e.Members[0].Id}");
+                C.ConsultationDisconnected += (_, e) => Add($"Disconnected {e}");
+                C.MuteVideoUserListNotifyArrived += (_, e) => Add($"Muted {string.Join(",", e)}");
+                C.EmergencyConsultationRequestArrived += (_, e) => Add($"Emergency {e.Id}");
+                C.ConsultationRecordsChanged += (_, e) => Add($"Records {e.OperationType} {Ids(e.Records.Select(r => r.Id))}$");
+                C.ConsultationRecordUpdated += (_, e) => Add($"Record {e.Id} {e.State}");
+                C.InteractiveBoardInfoArrived += (_, e) => Add($"Board {e.UserId} {e.JsonData}");
+                C.ClearInteractiveBoardArrived += (_, _) => Add("BoardCleared");
+                C.StartWebConsultationEvent += (_, e) => Add($"Web {e}");
+                C.IsShowSoftKeyBoardEvent += (_, e) => Add($"Keyboard {e.IsShow} {e.X}");
+                C.SwitchToFlyinsonoPage += (_, _) => Add("FlyinsonoPage");
+                C.ChangeLiveConsultationEvent += (_, e) => Add($"Room {e.ConsultationId} {e.PatientInfo?.PatientScanInfo?.PatientId}");
+                C.SwitchToLocalPatientEvent += (_, e) => Add($"Patient {e.PatientScanInfo?.PatientId}");
+                C.ConsultationLocalVideoFrameArrived += (_, e) => Frame("Local", e.VideoFrameData, e.ConsultationMemberInfo);
+                C.ConsultationRemoteVideoFrameArrived += (_, e) => Frame("Remote", e.VideoFrameData, e.ConsultationMemberInfo);
+                C.ConsultationUltrasoundImageFrameArrived += (_, e) => Frame("Ultrasound", e, null);
+                C.ConsultationUltrasoundCameraFrameArrived += (_, e) => Frame("Camera", e, null);
+                if (account != null)
+                {
+                    C.Login(account, account + "01");
+                    Take("Status Logon");
+                }
+            }
+            catch
             {
-                C.Login(account, account + "01");
-                Take("Status Logon");
+                S.Dispose();
+                throw;
             }
         }
 
@@ -293,10 +301,18 @@ public class ConsultationTests
         public static Consult Live(WELSAVOPlatform platform)
         {
             var t = new Consult(platform, "wang");
-            Assert.Equal(OK, t.Request("D02"));
-            Assert.True(t.S.Control.ConsultationAnsweredBy("D02", true));
-            t.Take("Join D01,D02");
-            return t;
+            try
+            {
+                Assert.Equal(OK, t.Request("D02"));
+                Assert.True(t.S.Control.ConsultationAnsweredBy("D02", true));
+                t.Take("Join D01,D02");
+                return t;
+            }
+            catch
+            {
+                t.Dispose();
+                throw;
+            }
         }
 
         private static string Ids(IEnumerable<WELSAVOConsultationMemberInfo> members) => Ids(members.Select(m => m.Id));

@@ -56,7 +56,6 @@ namespace WELSAVOStandIn.Services
     /// </summary>
     public class ConsultationService : IConsultationService
     {
-        private const string LocalPipe = "PipeForConsultationLocalVideoFrameData";
         private const string RemotePipe = "PipeForConsultationRemoteVideoFrameData_";
         private readonly object _locker = new object();
         private readonly Dictionary<string, ConsultationFrameStream> _streams = new();
@@ -327,7 +326,7 @@ namespace WELSAVOStandIn.Services
             Host.Notify(WELSAVONotificationType.WELSAVOConsultationLocalImageSizeChanged, video.Local);
             Host.Notify(WELSAVONotificationType.WELSAVOConsultationUltrasoundImageSizeChanged, video.UltrasoundImage);
             Host.Notify(WELSAVONotificationType.WELSAVOConsultationUltrasoundCameraImageSizeChanged, video.UltrasoundCamera);
-            Stream(LocalPipe, "LocalVideoImageTransferFolderForConsultation").Start(video.Local.Width, video.Local.Height);
+            Stream("PipeForConsultationLocalVideoFrameData", "LocalVideoImageTransferFolderForConsultation").Start(video.Local.Width, video.Local.Height);
             Stream("PipeForConsultationUltrasoundImageData", "UltrasoundImageImageTransferFolderForConsultation").Start(video.UltrasoundImage.Width, video.UltrasoundImage.Height);
             Stream("PipeForConsultationUltrasoundCameraData", "UltrasoundCameraImageTransferFolderForConsultation").Start(video.UltrasoundCamera.Width, video.UltrasoundCamera.Height);
             foreach (var member in _members.Where(m => m.Id != _user.Id))
