@@ -1,30 +1,38 @@
-using MelmeNix;
-using MelmeNix.AfterSales;
-using MelmeNix.Connect;
-using MelmeNix.Consultation;
-using MelmeNix.Hardware;
-using MelmeNix.LiveVideo;
-using MelmeNix.Log;
-using MelmeNix.Lorvizo;
-using MelmeNix.Teaching;
-using MelmeNix.Test;
+// Stand-in for the helper process WELSAVO.exe, written for this project: its TranslatorService.
+using System.Collections.Concurrent;
+using System.Text.Json;
 using MelmeNix.Translator;
-using MelmeNix.Upgrade;
-using MelmeNix.Vid;
-using MelmeNix.Vid.TransVid;
-using MelmeNix.vStation;
 
 namespace WELSAVOStandIn.Services
 {
-    /// <summary>The helper's TranslatorService (not yet served: every call fails).</summary>
+    /// <summary>Keeps one dictionary per language; a resource file is a JSON object of key → text.</summary>
     public class TranslatorService : ITranslatorService
     {
-        public void SetCurrentLanguage(string languageKey) => throw new NotSupportedException();
+        private readonly ConcurrentDictionary<string, ConcurrentDictionary<string, string>> _languages = new();
+        private string _currentLanguage;
 
-        public void AddTranslateResource(string languageKey, Dictionary<string, string> resource) => throw new NotSupportedException();
+        public void SetCurrentLanguage(string languageKey)
+        {
+            _currentLanguage = languageKey;
+        }
 
-        public void AddTranslateResourceByFilePath(string languageKey, string filePath) => throw new NotSupportedException();
+        public void AddTranslateResource(string languageKey, Dictionary<string, string> resource)
+        {
+            var language = _languages.GetOrAdd(languageKey, _ => new ConcurrentDictionary<string, string>());
+            foreach (var item in resource)
+            {
+                language[item.Key] = item.Value;
+            }
+        }
 
-        public string Translate(string key) => throw new NotSupportedException();
+        public void AddTranslateResourceByFilePath(string languageKey, string filePath)
+        {
+            AddTranslateResource(languageKey, JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(filePath)));
+        }
+
+        public string Translate(string key)
+        {
+            return _currentLanguage != null && _languages.TryGetValue(_currentLanguage, out var language) && language.TryGetValue(key, out var text) ? text : key;
+        }
     }
 }
