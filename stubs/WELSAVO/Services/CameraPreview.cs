@@ -117,7 +117,8 @@ namespace WELSAVOStandIn
             }
         }
 
-        private static byte[] Frame(int width, int height, int number)
+        /// <summary>A generated frame: 4 bytes a pixel, a gradient, the frame number, opaque.</summary>
+        public static byte[] Frame(int width, int height, int number)
         {
             var frame = new byte[width * height * 4];
             for (var y = 0; y < height; y++)

@@ -6,13 +6,12 @@ namespace WELSAVOStandIn.Services
     /// <summary>
     /// One frame channel to the library while a consultation is live: on Windows a pipe whose server
     /// is the library, on Android a transfer folder that the library reads. Started, it sends a
-    /// generated BGRA frame of the given size ten times a second; once Stop returns, none follows.
+    /// generated frame of the given size ten times a second; once Stop returns, none follows.
     /// </summary>
     public sealed class ConsultationFrameStream
     {
         private readonly string _pipeName;
         private readonly string _folderName;
-        private readonly byte _tone;
         private readonly object _locker = new object();
         private CancellationTokenSource _cts;
         private PipeClient _pipe;
@@ -23,7 +22,6 @@ namespace WELSAVOStandIn.Services
         {
             _pipeName = pipeName;
             _folderName = folderName;
-            _tone = (byte)(pipeName.Length * 37);
         }
 
         public void Start(int width, int height)
@@ -38,7 +36,7 @@ namespace WELSAVOStandIn.Services
             {
                 for (var n = 0; !cts.IsCancellationRequested; n++)
                 {
-                    Send(Frame(width, height, n), cts.Token);
+                    Send(CameraPreview.Frame(width, height, n), cts.Token);
                     cts.Token.WaitHandle.WaitOne(100);
                 }
             });
@@ -82,8 +80,7 @@ namespace WELSAVOStandIn.Services
                 if (_pipe == null)
                 {
                     var pipe = new PipeClient(_pipeName);
-                    // Here WaitForPipeDrain is not supported, so every send also logs that error after writing the frame.
-                    pipe.LogMsgThrow += (_, e) => _pipeBroken |= e.LogType == WELSAVODeviceLogCategory.Error && !e.Msg.Contains(nameof(PlatformNotSupportedException));
+                    pipe.LogMsgThrow += (_, e) => _pipeBroken |= e.LogType == WELSAVODeviceLogCategory.Error;
                     _pipeBroken = false;
                     if (!pipe.Start(1000))
                     {
@@ -100,23 +97,6 @@ namespace WELSAVOStandIn.Services
                     _pipe = null;
                 }
             }
-        }
-
-        private byte[] Frame(int width, int height, int n)
-        {
-            var frame = new byte[width * height * 4];
-            for (var y = 0; y < height; y++)
-            {
-                for (var x = 0; x < width; x++)
-                {
-                    var i = (y * width + x) * 4;
-                    frame[i] = (byte)(x + n * 4);
-                    frame[i + 1] = (byte)(y + n * 4);
-                    frame[i + 2] = _tone;
-                    frame[i + 3] = 255;
-                }
-            }
-            return frame;
         }
     }
 }
