@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.Json;
 using MelmeNix.AfterSales;
 
@@ -21,21 +22,34 @@ public class AfterSalesTests
         Assert.True(StandIn.WaitFor(() => afterSales.ClientId == "engineer01"));
 
         var done = 0;
-        foreach (HostTask task in tasks)
+        // Progress arrives as JSON numbers; a comma-decimal culture on the library's threads must not misread them.
+        var culture = CultureInfo.DefaultThreadCurrentCulture;
+        var commaDecimal = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        (commaDecimal.NumberFormat.NumberDecimalSeparator, commaDecimal.NumberFormat.NumberGroupSeparator) = (",", ".");
+        CultureInfo.DefaultThreadCurrentCulture = commaDecimal;
+        try
         {
-            var content = $"{task.Type}: a file of more than one chunk";
-            Request(s, task.Type, new WELSAVOAdditionParameter("Content", "String", content));
-            done++;
-            Assert.True(StandIn.WaitFor(() => Results<WELSAVORemoteMaintenanceResult>(s).Length == done));
-            Assert.Same(task, current[^1]);
-            Assert.Equal(1, task.ExecuteCount);
-            Assert.True(task.UploadProgress.Count > 1 && task.UploadProgress[^1] == 1);
-            Assert.Equal(task.UploadProgress, task.DownloadProgress);
-            Assert.Equal(content, task.Downloaded);
-            var result = Results<WELSAVORemoteMaintenanceResult>(s)[^1];
-            Assert.Equal(("engineer01", content, true, task.FileToken, task.Type), (result.TargetId, result.Content, result.IsSuccess, result.Result, result.RemoteMaintenanceType));
-            var process = Results<WELSAVOProcessResult>(s)[^1];
-            Assert.Equal((WELSAVOTaskStatus.Finished, task.FileToken), (process.RunTaskStatus, process.FileToken));
+            foreach (HostTask task in tasks)
+            {
+                var content = $"{task.Type}: a file of more than one chunk";
+                Request(s, task.Type, new WELSAVOAdditionParameter("Content", "String", content));
+                done++;
+                Assert.True(StandIn.WaitFor(() => Results<WELSAVORemoteMaintenanceResult>(s).Length == done));
+                Assert.Same(task, current[^1]);
+                Assert.Equal(1, task.ExecuteCount);
+                Assert.True(task.UploadProgress.Count > 1 && task.UploadProgress[^1] == 1);
+                Assert.All(task.UploadProgress, p => Assert.InRange(p, 0, 1));
+                Assert.Equal(task.UploadProgress, task.DownloadProgress);
+                Assert.Equal(content, task.Downloaded);
+                var result = Results<WELSAVORemoteMaintenanceResult>(s)[^1];
+                Assert.Equal(("engineer01", content, true, task.FileToken, task.Type), (result.TargetId, result.Content, result.IsSuccess, result.Result, result.RemoteMaintenanceType));
+                var process = Results<WELSAVOProcessResult>(s)[^1];
+                Assert.Equal((WELSAVOTaskStatus.Finished, task.FileToken), (process.RunTaskStatus, process.FileToken));
+            }
+        }
+        finally
+        {
+            CultureInfo.DefaultThreadCurrentCulture = culture;
         }
 
         var last = (HostTask)afterSales.CurrentTask;

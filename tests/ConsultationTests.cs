@@ -141,6 +141,11 @@ public class ConsultationTests
         };
         records.Sort(new ConsultationRecordCompare());
         Assert.Equal(new[] { "past", "soon", "future", "todayLate", "todayEarly", "withdrawn", "ignored" }, records.Select(r => r.Id));
+        var pairs = new[] { new List<WELSAVOConsultationRecord> { R("unhandled", WELSAVOConsultationState.Unhandled, 0), R("withdrawn", WELSAVOConsultationState.Withdrawn, 0) },
+            new List<WELSAVOConsultationRecord> { R("withdrawn", WELSAVOConsultationState.Withdrawn, 0), R("unhandled", WELSAVOConsultationState.Unhandled, 0) } };
+        pairs.ToList().ForEach(p => p.Sort(new ConsultationRecordCompare()));
+        Assert.Equal(new[] { "unhandled", "withdrawn" }, pairs[0].Select(r => r.Id));
+        Assert.Equal(new[] { "unhandled", "withdrawn" }, pairs[1].Select(r => r.Id));
     }
 
     [Theory, MemberData(nameof(Platforms))]
@@ -190,6 +195,8 @@ public class ConsultationTests
         {
             Assert.True(StandIn.WaitFor(() => t.FrameCount(kind) > 0), kind);
         }
+        Assert.True(t.S.Control.ConsultationRemoteImageSizeChanged("D04", 96, 64));
+        Assert.True(StandIn.WaitFor(() => t.FrameCount("Remote 96x64 D04") > 0));
         Assert.Equal(OK, t.C.HangupConsultation());
         Thread.Sleep(500);
         var count = t.FrameCount("");

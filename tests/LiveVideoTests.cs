@@ -35,5 +35,17 @@ public class LiveVideoTests
         Assert.Equal(128, kept.GetProperty("Width").GetInt32());
         Assert.Equal(96, kept.GetProperty("Height").GetInt32());
         Assert.Equal(Convert.ToHexString(SHA256.HashData(ultrasound.Data)), kept.GetProperty("Sha256").GetString());
+
+        // Off and on again: live video is made anew, and both channels still carry frames.
+        s.Connect.Disconnect();
+        Thread.Sleep(200);
+        Assert.Equal(DeviceStatus.Logon, s.Logon());
+        live = s.Proxy.GetWELSAVOLiveVideo();
+        lock (frames) frames.Clear();
+        live.PreviewCameraCaptured += (_, f) => { lock (frames) frames.Add((f.Width, f.Height, f.Data.Length)); };
+        live.ChangeCameraSetting(new CameraSetting(true, true, hardware.GetCameraList().First(), hardware.GetMicList().First(), true, false));
+        Assert.True(StandIn.WaitFor(() => frames.Count >= 3));
+        live.CapturedUSImageData(ultrasound);
+        Assert.Equal(2, s.Control.Recorded("LiveVideoUSImage").Length);
     }
 }

@@ -75,6 +75,10 @@ public class UpgradeTests
         standIn.Logon();
         using var upgrade = new Upgrade(standIn.Proxy!.GetWELSAVOUpgrader());
         var helper = HelperId();
+        var packages = Path.Combine(standIn.Folder, "Packages");
+        Directory.Move(packages, packages + ".off");
+        standIn.Proxy.GetWELSAVOUpgrader().UpgradetheLatestWELSAVOPackage();
+        Directory.Move(packages + ".off", packages);
 
         standIn.Proxy.GetWELSAVOUpgrader().UpgradetheLatestWELSAVOPackage();
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Threading;
 using MelmeNix.Notification;
@@ -203,15 +204,14 @@ namespace MelmeNix.AfterSales
                         break;
                     case WELSAVONotificationType.WELSAVOAfterSalesDownloadProgressChanged://下载进度回报
                         // e.Params.ToString() throws when Params is null, and the outer catch only
-                        // logs it. Parsing uses the current culture, so "0,5" and "0.5" read
-                        // differently depending on locale.
-                        if (double.TryParse(e.Params.ToString(), out double downloadProgress))
+                        // logs it.
+                        if (double.TryParse(e.Params.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out double downloadProgress))
                         {
                             OnDownloadProgressChanged(downloadProgress);
                         }
                         break;
                     case WELSAVONotificationType.WELSAVOAfterSalesUploadProgressChanged://上传进度回报
-                        if (double.TryParse(e.Params.ToString(), out double uploadProgress))
+                        if (double.TryParse(e.Params.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out double uploadProgress))
                         {
                             OnUploadProgressChanged(uploadProgress);
                         }

@@ -13,9 +13,7 @@ namespace MelmeNix.Consultation {
             if (record1.State == WELSAVOConsultationState.Ignored && record2.State != WELSAVOConsultationState.Ignored) {
                 return 1;
             }
-            // A withdrawn record sorts before an unhandled one here, even though other active
-            // states sort ahead of withdrawn.
-            if (record1.State == WELSAVOConsultationState.Withdrawn && record2.State == WELSAVOConsultationState.Unhandled) {
+            if (record2.State == WELSAVOConsultationState.Ignored && record1.State != WELSAVOConsultationState.Ignored) {
                 return -1;
             } else if (record1.State == WELSAVOConsultationState.Withdrawn &&
            (record2.State != WELSAVOConsultationState.Ignored && record2.State != WELSAVOConsultationState.Withdrawn)
@@ -31,9 +29,9 @@ namespace MelmeNix.Consultation {
 
         private int CompareDateTime(DateTime x, DateTime y) {
 
-            // Same day: the later appointment comes first, and equal times give 1 rather than 0.
+            // Same day: the later appointment comes first, and equal times give 0.
             if (x.Date == y.Date) {
-                return x > y ? -1 : 1;
+                return x == y ? 0 : x > y ? -1 : 1;
             } else if ((x.Date < DateTime.Today && y.Date < DateTime.Today) || (x.Date > DateTime.Today && y.Date > DateTime.Today)) {
 
                 // Both past or both future: the smaller signed day difference from today comes

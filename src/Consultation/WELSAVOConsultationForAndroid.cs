@@ -744,6 +744,15 @@ namespace MelmeNix.Consultation
                             }
                         }
                         break;
+                    case MelmeNix.Notification.WELSAVONotificationType.WELSAVOConsultationRemoteImageSizeChanged:
+                        {
+                            var remoteImageSize = e.Params as WELSAVORemoteImageSize;
+                            if (remoteImageSize != null)
+                            {
+                                HandleWELSAVOConsultationRemoteImageSizeChanged(remoteImageSize);
+                            }
+                        }
+                        break;
                     case MelmeNix.Notification.WELSAVONotificationType.WELSAVOConsultationInteractiveBoardInfoArrived:
                         {
 
@@ -1048,6 +1057,16 @@ namespace MelmeNix.Consultation
             {
                 _localImage.VideoFrameData.Width = localImageSize.Width;
                 _localImage.VideoFrameData.Height = localImageSize.Height;
+            }
+        }
+
+        private void HandleWELSAVOConsultationRemoteImageSizeChanged(WELSAVORemoteImageSize remoteImageSize)
+        {
+            if (_remoteImageList.TryGetValue(remoteImageSize.UserId, out var remoteImage)
+                && (remoteImage.VideoFrameData.Width != remoteImageSize.Width || remoteImage.VideoFrameData.Height != remoteImageSize.Height))
+            {
+                remoteImage.VideoFrameData.Width = remoteImageSize.Width;
+                remoteImage.VideoFrameData.Height = remoteImageSize.Height;
             }
         }
 

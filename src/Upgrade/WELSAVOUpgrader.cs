@@ -234,6 +234,7 @@ namespace MelmeNix.Upgrade
 
                 if (welsavoUpgradePatchInfo == null)
                 {
+                    _isUpgrading = false;
                     return;
                 }
 

@@ -1,5 +1,6 @@
 // Stand-in for the helper process WELSAVO.exe, written for this project: the far side of a consultation.
 using MelmeNix.Consultation;
+using MelmeNix.LiveVideo;
 using WELSAVOStandIn.Services;
 
 namespace WELSAVOStandIn
@@ -20,6 +21,9 @@ namespace WELSAVOStandIn
         /// <summary>A doctor joins, changes or leaves the live session, as member.OperationType says.</summary>
         bool ConsultationMemberChanged(WELSAVOConsultationMemberInfo member);
 
+        /// <summary>A live member's video changes size: the new size is announced, then its frames follow at it.</summary>
+        bool ConsultationRemoteImageSizeChanged(string doctorId, int width, int height);
+
         /// <summary>A member draws on the board; empty jsonData clears it.</summary>
         bool ConsultationBoardDrawnBy(string doctorId, string jsonData);
 
@@ -38,6 +42,8 @@ namespace WELSAVOStandIn
         public bool ConsultationHungUpByOther() => ConsultationService.Instance.HungUpByOther();
 
         public bool ConsultationMemberChanged(WELSAVOConsultationMemberInfo member) => ConsultationService.Instance.MemberChanged(member);
+
+        public bool ConsultationRemoteImageSizeChanged(string doctorId, int width, int height) => ConsultationService.Instance.RemoteImageSizeChanged(new WELSAVORemoteImageSize(width, height, doctorId));
 
         public bool ConsultationBoardDrawnBy(string doctorId, string jsonData) => ConsultationService.Instance.BoardDrawnBy(doctorId, jsonData);
 

@@ -28,7 +28,7 @@ namespace WELSAVOStandIn
     /// </summary>
     public static class FrameChannel
     {
-        /// <summary>The sending end; null when the library's pipe server does not answer.</summary>
+        /// <summary>The sending end, a method of the end it opened; null when the library's pipe server does not answer.</summary>
         public static Action<byte[]> OpenSender(string pipeName, string folderName, string parentFolderName)
         {
             if (Host.MachineInfo.Platform == WELSAVOPlatform.Android)
@@ -47,8 +47,8 @@ namespace WELSAVOStandIn
             return null;
         }
 
-        /// <summary>The receiving end; each frame reaches onFrame as a copy of its own.</summary>
-        public static void OpenReceiver(string pipeName, string folderName, string parentFolderName, Action<byte[]> onFrame)
+        /// <summary>The receiving end, handed back to be closed; each frame reaches onFrame as a copy of its own.</summary>
+        public static IDisposable OpenReceiver(string pipeName, string folderName, string parentFolderName, Action<byte[]> onFrame)
         {
             if (Host.MachineInfo.Platform == WELSAVOPlatform.Android)
             {
@@ -56,12 +56,13 @@ namespace WELSAVOStandIn
                 reader.LogMsgThrow += OnLog;
                 reader.DataReceived += (_, data) => onFrame(data.ToArray());
                 reader.StartContinuousRead();
-                return;
+                return reader;
             }
             var server = new PipeServer(pipeName);
             server.LogMsgThrow += OnLog;
             server.DataReceived += (_, data) => onFrame(data.ToArray());
             server.StartAndReceive();
+            return server;
         }
 
         private static void OnLog(object sender, WELSAVOLogEventArgs e) => Host.Log(e.Msg);
@@ -114,6 +115,17 @@ namespace WELSAVOStandIn
             {
                 _running?.Cancel();
                 _running = null;
+            }
+        }
+
+        /// <summary>Stops and lets the channel go, so that the next Start opens it anew.</summary>
+        public void Close()
+        {
+            lock (_locker)
+            {
+                Stop();
+                (_send?.Target as IDisposable)?.Dispose();
+                _send = null;
             }
         }
 

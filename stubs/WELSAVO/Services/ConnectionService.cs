@@ -55,6 +55,10 @@ namespace WELSAVOStandIn.Services
                 _status.UniqueId = uniqueId;
                 info = new WELSAVODeviceStatusInfo { Status = status, UniqueId = uniqueId };
             }
+            if (status != DeviceStatus.Logon)
+            {
+                LiveVideoService.Instance?.CloseChannels();
+            }
             Host.Log($"Device status {status}");
             Host.Notify(WELSAVONotificationType.WELSAVOConnectDeviceStatusChanged, info);
             return info;
@@ -108,7 +112,9 @@ namespace WELSAVOStandIn.Services
             var versionFile = Path.Combine(Host.Folder, "Version.ini");
             if (File.Exists(versionFile))
             {
-                var line = File.ReadAllLines(versionFile).Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith("Version=", StringComparison.OrdinalIgnoreCase) || (l.Length > 0 && !l.StartsWith('[')));
+                var lines = File.ReadAllLines(versionFile).Select(l => l.Trim()).ToList();
+                var line = lines.FirstOrDefault(l => l.Contains('=') && l[..l.IndexOf('=')].Trim().Equals("Version", StringComparison.OrdinalIgnoreCase))
+                    ?? lines.FirstOrDefault(l => l.Length > 0 && !l.StartsWith('[') && !l.Contains('='));
                 if (line != null)
                 {
                     return line.Contains('=') ? line[(line.IndexOf('=') + 1)..].Trim() : line;

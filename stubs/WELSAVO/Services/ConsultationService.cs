@@ -436,6 +436,20 @@ namespace WELSAVOStandIn.Services
             }
         }
 
+        internal bool RemoteImageSizeChanged(WELSAVORemoteImageSize size)
+        {
+            lock (_locker)
+            {
+                if (!IsLive || !_members.Any(m => m.Id == size.UserId))
+                {
+                    return false;
+                }
+                Host.Notify(WELSAVONotificationType.WELSAVOConsultationRemoteImageSizeChanged, size);
+                _streams[RemotePipe + size.UserId].Start(size.Width, size.Height);
+                return true;
+            }
+        }
+
         public WELSAVOLiveStates GetCurrentConsultationLiveStates() => _state;
 
         #endregion

@@ -17,7 +17,15 @@ namespace WELSAVOStandIn.Services
         private readonly CameraPreview _preview = new(WELSAVONotificationType.WELSAVOLiveVideoCameraImageSizeChange,
             () => FrameChannel.OpenSender(WELSAVOConsts.PipeForLiveVideoCameraPreviewImage, WELSAVOConsts.ImageTransferFolderForLiveVideoCameraPreviewImage, WELSAVOConsts.ImageTransferFolderForLiveVideo));
         private BlockingCollection<byte[]> _ultrasoundFrames;
+        private IDisposable _ultrasoundReceiver;
         private bool _isLive;
+
+        public LiveVideoService()
+        {
+            Instance = this;
+        }
+
+        internal static LiveVideoService Instance { get; private set; }
 
         public event EventHandler<WELSAVOImageFrameData> PreviewCameraCaptured { add { } remove { } }
 
@@ -31,7 +39,7 @@ namespace WELSAVOStandIn.Services
                     if (_isLive && _ultrasoundFrames == null)
                     {
                         _ultrasoundFrames = new BlockingCollection<byte[]>();
-                        FrameChannel.OpenReceiver(WELSAVOConsts.PipeForLiveVideoUltrasoundImage, WELSAVOConsts.ImageTransferFolderForLiveVideoUltrasoundImage, WELSAVOConsts.ImageTransferFolderForLiveVideo, _ultrasoundFrames.Add);
+                        _ultrasoundReceiver = FrameChannel.OpenReceiver(WELSAVOConsts.PipeForLiveVideoUltrasoundImage, WELSAVOConsts.ImageTransferFolderForLiveVideoUltrasoundImage, WELSAVOConsts.ImageTransferFolderForLiveVideo, _ultrasoundFrames.Add);
                     }
                     Host.Notify(WELSAVONotificationType.WELSAVOLiveVideoLiveNotification, new WELSAVOLiveNotificationArgs(_isLive, Host.MachineInfo.USScreenWidth, Host.MachineInfo.USScreenHeight));
                 }
@@ -44,6 +52,19 @@ namespace WELSAVOStandIn.Services
             {
                 _preview.Stop();
             }
+        }
+
+        /// <summary>The device left Logon: live ends and both channels close, as the library's ends do.</summary>
+        internal void CloseChannels()
+        {
+            lock (_locker)
+            {
+                _isLive = false;
+                _ultrasoundReceiver?.Dispose();
+                _ultrasoundReceiver = null;
+                _ultrasoundFrames = null;
+            }
+            _preview.Close();
         }
 
         public void ChangeCameraSettingForSonopost(CameraSettingForSonopost cameraSetting) => throw new NotSupportedException();
