@@ -141,11 +141,13 @@ public class ConsultationTests
         };
         records.Sort(new ConsultationRecordCompare());
         Assert.Equal(new[] { "past", "soon", "future", "todayLate", "todayEarly", "withdrawn", "ignored" }, records.Select(r => r.Id));
-        var pairs = new[] { new List<WELSAVOConsultationRecord> { R("unhandled", WELSAVOConsultationState.Unhandled, 0), R("withdrawn", WELSAVOConsultationState.Withdrawn, 0) },
-            new List<WELSAVOConsultationRecord> { R("withdrawn", WELSAVOConsultationState.Withdrawn, 0), R("unhandled", WELSAVOConsultationState.Unhandled, 0) } };
-        pairs.ToList().ForEach(p => p.Sort(new ConsultationRecordCompare()));
-        Assert.Equal(new[] { "unhandled", "withdrawn" }, pairs[0].Select(r => r.Id));
-        Assert.Equal(new[] { "unhandled", "withdrawn" }, pairs[1].Select(r => r.Id));
+        var unhandled = R("unhandled", WELSAVOConsultationState.Unhandled, 0);
+        var withdrawn = R("withdrawn", WELSAVOConsultationState.Withdrawn, 0);
+        foreach (var pair in new[] { new List<WELSAVOConsultationRecord> { unhandled, withdrawn }, new List<WELSAVOConsultationRecord> { withdrawn, unhandled } })
+        {
+            pair.Sort(new ConsultationRecordCompare());
+            Assert.Equal(new[] { "unhandled", "withdrawn" }, pair.Select(r => r.Id));
+        }
     }
 
     [Theory, MemberData(nameof(Platforms))]

@@ -18,12 +18,14 @@ public class LiveVideoTests
         var live = s.Proxy!.GetWELSAVOLiveVideo();
         var frames = new List<(int, int, int)>();
         var notes = new List<WELSAVOLiveNotificationArgs>();
-        live.PreviewCameraCaptured += (_, f) => { lock (frames) frames.Add((f.Width, f.Height, f.Data.Length)); };
+        EventHandler<WELSAVOVideoFrameData> onPreview = (_, f) => { lock (frames) frames.Add((f.Width, f.Height, f.Data.Length)); };
+        live.PreviewCameraCaptured += onPreview;
         live.LiveNotification += (_, n) => notes.Add(n);
         Assert.False(live.StartSpeedTest());
 
         var hardware = s.Proxy.GetWELSAVOHardwareDetector();
-        live.ChangeCameraSetting(new CameraSetting(true, true, hardware.GetCameraList().First(), hardware.GetMicList().First(), true, false));
+        var setting = new CameraSetting(true, true, hardware.GetCameraList().First(), hardware.GetMicList().First(), true, false);
+        live.ChangeCameraSetting(setting);
         Assert.True(StandIn.WaitFor(() => frames.Count >= 3));
         lock (frames) Assert.All(frames, f => Assert.Equal((320, 240, 320 * 240 * 4), f));
         Assert.Equal((true, 1280, 1024), (notes.Single().IsLive, notes[0].LiveWidth, notes[0].LiveHeight));
@@ -42,8 +44,8 @@ public class LiveVideoTests
         Assert.Equal(DeviceStatus.Logon, s.Logon());
         live = s.Proxy.GetWELSAVOLiveVideo();
         lock (frames) frames.Clear();
-        live.PreviewCameraCaptured += (_, f) => { lock (frames) frames.Add((f.Width, f.Height, f.Data.Length)); };
-        live.ChangeCameraSetting(new CameraSetting(true, true, hardware.GetCameraList().First(), hardware.GetMicList().First(), true, false));
+        live.PreviewCameraCaptured += onPreview;
+        live.ChangeCameraSetting(setting);
         Assert.True(StandIn.WaitFor(() => frames.Count >= 3));
         live.CapturedUSImageData(ultrasound);
         Assert.Equal(2, s.Control.Recorded("LiveVideoUSImage").Length);
