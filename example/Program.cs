@@ -1,11 +1,10 @@
 // The host's part, in short: enable the library, log the device on, show what came up, disable.
 // Usage: dotnet run --project example -- <account> <password>   (accounts: stubs/WELSAVO/WELSAVOData.json)
-using System.Reflection;
 using MelmeNix;
 using MelmeNix.AfterSales;
 using MelmeNix.Connect;
 
-var folder = typeof(Program).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "WELSAVOFolder").Value!;
+var folder = AppContext.BaseDirectory;
 var account = args.Length > 0 ? args[0] : "device01";
 var password = args.Length > 1 ? args[1] : "pass01";
 
