@@ -17,10 +17,10 @@ namespace MelmeNix
                     // Size is not updated here, so it can differ from the adopted array's length.
                     _buffer = value;
                 }
-                else if (value != null && value.Length != _buffer.Length)
+                else if (value != null)
                 {
-                    // Only a length change copies new contents in; a null or same-length array is
-                    // ignored and keeps the old bytes.
+                    // New contents are copied in, resizing first if the length changed; a null
+                    // array is ignored and keeps the old bytes.
                     Array.Resize(ref _buffer, value.Length);
                     Size = value.Length;
                     System.Buffer.BlockCopy(value, 0, _buffer, 0, value.Length);

@@ -30,7 +30,7 @@ namespace MelmeNix
     /// <summary>
     /// Loaded once in the static constructor; if loading fails, a default with only
     /// LowestUSVersionToUseNewServer "2.0.0" and an empty old-server list is created and written
-    /// back.
+    /// back when the machine folder is known.
     /// </summary>
     internal class DefaultFasterServerSettings : DefaultFasterServerSettingInfo
     {
@@ -45,10 +45,11 @@ namespace MelmeNix
                 {
                     LowestUSVersionToUseNewServer = "2.0.0"
                 };
-                // Save rebuilds the path from WELSAVO.UltrasoundMachineInfo.WELSAVOFolder without the null
-                // check that LoadConfig does, so with no folder set this throws inside the type
-                // initializer.
-                Instance.Save();
+                // With no machine folder yet there is nowhere to write, so the defaults stay in memory.
+                if (!string.IsNullOrEmpty(WELSAVO.UltrasoundMachineInfo?.WELSAVOFolder))
+                {
+                    Instance.Save();
+                }
             }
         }
 

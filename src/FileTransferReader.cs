@@ -106,6 +106,7 @@ namespace MelmeNix
                         catch (Exception e2)
                         {
                             LogMsgThrow?.Invoke(this, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"FileTransferReader: {Name} ReadContinuous Error:{e2}"));
+                            continue;
                         }
                         finally
                         {
@@ -113,8 +114,7 @@ namespace MelmeNix
                             // skipped rather than retried forever.
                             FileHelper.DeleteFile(fileName);
                         }
-                        // Raised even after a read error, in which case handlers receive the
-                        // previous message's bytes again.
+                        // Not raised after a read error, so handlers never get a stale message.
                         DataReceived?.Invoke(this, _currentByteArray);
                     }
                     catch (Exception e)
@@ -168,13 +168,13 @@ namespace MelmeNix
                 catch (Exception e2)
                 {
                     LogMsgThrow?.Invoke(this, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"FileTransferReader: {Name} ReadFromFile Error:{e2}"));
+                    return default;
                 }
                 finally
                 {
                     FileHelper.DeleteFile(fileName);
                 }
 
-                // After a failed read this returns the previous payload rather than null.
                 return _currentByteArray;
             }
             catch (Exception e)

@@ -44,8 +44,8 @@ namespace MelmeNix
         public void WriteToFile(byte[] byteImage)
         {
             var currentTime = DateTime.Now;
-            // Names have millisecond resolution; two writes within the same millisecond collide,
-            // the Move throws, and the catch deletes the earlier .welsavo as well.
+            // Names have millisecond resolution; a write within the same millisecond as a queued
+            // file takes the next free name below, so both stay, in order.
             var tmpFileName = currentTime.ToString("yyyyMMddHHmmss") + currentTime.Millisecond.ToString("D3") + ".tmp";
             var fileName = currentTime.ToString("yyyyMMddHHmmss") + currentTime.Millisecond.ToString("D3") + ".welsavo";
 
@@ -64,6 +64,12 @@ namespace MelmeNix
                     //若資料夾被刪除過，等同於此module Dispose了
                     if (!Directory.Exists(StorageFolderPath))
                         return;
+
+                    while (File.Exists(welsavoFilePath))
+                    {
+                        currentTime = currentTime.AddMilliseconds(1);
+                        welsavoFilePath = Path.Combine(StorageFolderPath, currentTime.ToString("yyyyMMddHHmmss") + currentTime.Millisecond.ToString("D3") + ".welsavo");
+                    }
 
                     using (FileStream fs = new FileStream(tempFilePath, FileMode.Create))
                     using (BinaryWriter writer = new BinaryWriter(fs))
@@ -106,6 +112,12 @@ namespace MelmeNix
                     // instead of piling up while the reader lags.
                     if (Directory.GetFiles(StorageFolderPath, "*.welsavo").Length >= 5)
                         return;
+
+                    while (File.Exists(welsavoFilePath))
+                    {
+                        currentTime = currentTime.AddMilliseconds(1);
+                        welsavoFilePath = Path.Combine(StorageFolderPath, currentTime.ToString("yyyyMMddHHmmss") + currentTime.Millisecond.ToString("D3") + ".welsavo");
+                    }
 
                     using (FileStream fs = new FileStream(tempFilePath, FileMode.Create))
                     using (BinaryWriter writer = new BinaryWriter(fs))

@@ -102,6 +102,7 @@ namespace MelmeNix
                 {
                     if (!_pipeClient.IsConnected)
                     {
+                        _retryCount = 0;
                         while (!_pipeClient.IsConnected && _retryCount < 5)
                         {
                             Thread.Sleep(20);
@@ -147,6 +148,7 @@ namespace MelmeNix
                 {
                     if (!_pipeClient.IsConnected)
                     {
+                        _retryCount = 0;
                         while (!_pipeClient.IsConnected && _retryCount < 5)
                         {
                             Thread.Sleep(20);

@@ -178,11 +178,11 @@ namespace MelmeNix
                 {
                     Array.Resize(ref _currentByteArray, bytesLength);
                 }
-                if (_pipeServer!=null&& _pipeServer.IsConnected)
+                // Only bytes read whole and fresh are returned; otherwise null, as on an error.
+                if (_pipeServer!=null&& _pipeServer.IsConnected && _pipeServer.ReadAtLeast(_currentByteArray.AsSpan(0, bytesLength), bytesLength, false) == bytesLength)
                 {
-                    _pipeServer.Read(_currentByteArray, 0, bytesLength);
+                    return _currentByteArray;
                 }
-                return _currentByteArray;
             }
             catch (Exception e)
             {
@@ -206,7 +206,7 @@ namespace MelmeNix
         {
             try
             {
-                var count = _pipeServer.Read(_currentLengthArray, 0, 4);
+                var count = _pipeServer.ReadAtLeast(_currentLengthArray.AsSpan(0, 4), 4, false);
                 if (count==4)
                 {
                     int dataLength = BitConverter.ToInt32(_currentLengthArray, 0);
@@ -217,7 +217,7 @@ namespace MelmeNix
                         {
                             Array.Resize(ref _currentByteArray, dataLength);
                         }
-                        count = _pipeServer.Read(_currentByteArray, 0, dataLength);
+                        count = _pipeServer.ReadAtLeast(_currentByteArray.AsSpan(0, dataLength), dataLength, false);
                         if (count == dataLength)
                         {
                             return _currentByteArray;

@@ -448,12 +448,15 @@ namespace MelmeNix
             var appPath = System.IO.Path.Combine(welsavoFolder, "WELSAVO.exe");
             if (File.Exists(appPath))
             {
-                var app = new Process();
+                using var app = new Process();
                 app.StartInfo.FileName = appPath;
                 app.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 app.StartInfo.CreateNoWindow = true;
-                // The helper receives the log path as its only command-line argument.
-                app.StartInfo.Arguments = UltrasoundMachineInfo.WELSAVOLogPath;
+                // The helper receives the log path, if any, whole as its only command-line argument.
+                if (!string.IsNullOrEmpty(UltrasoundMachineInfo.WELSAVOLogPath))
+                {
+                    app.StartInfo.ArgumentList.Add(UltrasoundMachineInfo.WELSAVOLogPath);
+                }
                 app.Start();
             }
             else

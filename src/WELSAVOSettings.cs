@@ -5,7 +5,7 @@ namespace MelmeNix
 {
     /// <summary>
     /// Singleton loaded once in the static constructor. A file that is missing or fails to parse is
-    /// replaced by the defaults, which are written back at once.
+    /// replaced by the defaults, which are written back at once when the machine folder is known.
     /// </summary>
     internal class WELSAVOSettings : WELSAVOSettingInfo
     {
@@ -16,14 +16,17 @@ namespace MelmeNix
             if (!LoadConfig())
             {
                 Instance = new WELSAVOSettings();
-                Instance.Save();
+                // With no machine folder yet there is nowhere to write, so the defaults stay in memory.
+                if (!string.IsNullOrEmpty(WELSAVO.UltrasoundMachineInfo?.WELSAVOFolder))
+                {
+                    Instance.Save();
+                }
             }
         }
 
         private static bool LoadConfig()
         {
-            // With no folder configured, loading fails, and the Save that follows uses the same
-            // missing folder.
+            // With no folder configured, loading fails.
             if (string.IsNullOrEmpty(WELSAVO.UltrasoundMachineInfo?.WELSAVOFolder))
             {
                 return false;

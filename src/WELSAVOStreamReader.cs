@@ -5,8 +5,8 @@ using System.Text;
 namespace MelmeNix
 {
     /// <summary>
-    /// Reads the layout WELSAVOStreamWriter writes, using BitConverter's machine byte order. A Read
-    /// that returns fewer bytes than asked is not checked.
+    /// Reads the layout WELSAVOStreamWriter writes, using BitConverter's machine byte order. Each
+    /// field is read whole; a stream that ends first throws EndOfStreamException.
     /// </summary>
     internal class WELSAVOStreamReader
     {
@@ -31,7 +31,7 @@ namespace MelmeNix
             else
             {
                 var blockBuffer = BufferManagerForWELSAVOStreamReader.Shared.Get(length, BufferValueType.String);
-                _stream.Read(blockBuffer.Buffer, 0, length);
+                _stream.ReadExactly(blockBuffer.Buffer, 0, length);
 
                 // Decodes blockBuffer.Size bytes, which is assumed to equal the requested length.
                 // The prefix counts UTF-16 bytes, not characters: "ab" has prefix 4.
@@ -46,7 +46,7 @@ namespace MelmeNix
         {
             var length = 4;
             var blockBuffer = BufferManagerForWELSAVOStreamReader.Shared.Get(length, BufferValueType.Int);
-            _stream.Read(blockBuffer.Buffer, 0, length);
+            _stream.ReadExactly(blockBuffer.Buffer, 0, length);
 
             var value = BitConverter.ToInt32(blockBuffer.Buffer, 0);
             blockBuffer.Close();
@@ -57,7 +57,7 @@ namespace MelmeNix
         {
             var length = 2;
             var blockBuffer = BufferManagerForWELSAVOStreamReader.Shared.Get(length, BufferValueType.Short);
-            _stream.Read(blockBuffer.Buffer, 0, length);
+            _stream.ReadExactly(blockBuffer.Buffer, 0, length);
 
             var value = BitConverter.ToInt16(blockBuffer.Buffer, 0);
             blockBuffer.Close();
@@ -68,7 +68,7 @@ namespace MelmeNix
         {
             var length = 8;
             var blockBuffer = BufferManagerForWELSAVOStreamReader.Shared.Get(length, BufferValueType.Long);
-            _stream.Read(blockBuffer.Buffer, 0, 8);
+            _stream.ReadExactly(blockBuffer.Buffer, 0, 8);
 
             var value = BitConverter.ToInt64(blockBuffer.Buffer, 0);
             blockBuffer.Close();
@@ -79,7 +79,7 @@ namespace MelmeNix
         {
             var length = 4;
             var blockBuffer = BufferManagerForWELSAVOStreamReader.Shared.Get(length, BufferValueType.Float);
-            _stream.Read(blockBuffer.Buffer, 0, length);
+            _stream.ReadExactly(blockBuffer.Buffer, 0, length);
 
             var value = BitConverter.ToSingle(blockBuffer.Buffer, 0);
             blockBuffer.Close();
@@ -90,7 +90,7 @@ namespace MelmeNix
         {
             var length = 8;
             var blockBuffer = BufferManagerForWELSAVOStreamReader.Shared.Get(length, BufferValueType.Double);
-            _stream.Read(blockBuffer.Buffer, 0, length);
+            _stream.ReadExactly(blockBuffer.Buffer, 0, length);
 
             var value = BitConverter.ToDouble(blockBuffer.Buffer, 0);
             blockBuffer.Close();
@@ -101,7 +101,7 @@ namespace MelmeNix
         {
             var length = 1;
             var blockBuffer = BufferManagerForWELSAVOStreamReader.Shared.Get(length, BufferValueType.Bool);
-            _stream.Read(blockBuffer.Buffer, 0, length);
+            _stream.ReadExactly(blockBuffer.Buffer, 0, length);
 
             var value = BitConverter.ToBoolean(blockBuffer.Buffer, 0);
             blockBuffer.Close();
@@ -128,7 +128,7 @@ namespace MelmeNix
             }
 
             var blockBuffer = BufferManagerForWELSAVOStreamReader.Shared.Get(length, BufferValueType.Bytes);
-            _stream.Read(blockBuffer.Buffer, 0, length);
+            _stream.ReadExactly(blockBuffer.Buffer, 0, length);
 
             return blockBuffer;
         }

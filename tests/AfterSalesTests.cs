@@ -98,7 +98,7 @@ public class AfterSalesTests
     }
 
     [Fact]
-    public void EnableRefusesTasksThatMissAnInterface()
+    public void EnableRefusesTasksThatMissAnInterfaceAndTakesOneThatCoversTwo()
     {
         var logs = new List<string>();
         EventHandler<WELSAVOLogEventArgs> onLog = (_, e) => { lock (logs) logs.Add(e.Msg); };
@@ -111,6 +111,8 @@ public class AfterSalesTests
             Assert.Null(WELSAVO.Enable(info, null!));
             Assert.Contains(logs, l => l.Contains("IUpdateMonitorRGBTask not implemented"));
             Assert.Contains(logs, l => l.Contains("AfterSalesCommands not implemented"));
+            // One class may cover two task interfaces.
+            using (StandIn.Enable(WELSAVOPlatform.Windows, HostTasks.All().Where(t => t is not (IExecutePrinterSettingTask or IUpdateMonitorRGBTask)).Append(new PrinterAndMonitorTask()).ToList())) { }
         }
         finally
         {

@@ -1,3 +1,4 @@
+using System.Runtime.Loader;
 using System.Text.Json;
 using JsonRpcLite.Network;
 using JsonRpcLite.Rpc;
@@ -58,6 +59,22 @@ public class ConnectTests
             updates.Last().Disposed);
         Assert.Null(proxy.GetWELSAVOLorvizo());
         Assert.Null(proxy.GetWELSAVOUpgrader());
+    }
+
+    [Fact]
+    public void SettingsCanBeReadBeforeTheFirstEnable()
+    {
+        // A fresh copy of the library, as a host has it before it enables.
+        var context = new AssemblyLoadContext("BeforeEnable", true);
+        try
+        {
+            var welsavo = context.LoadFromAssemblyPath(typeof(WELSAVO).Assembly.Location).GetType("MelmeNix.WELSAVO")!;
+            Assert.NotNull(welsavo.GetProperty(nameof(WELSAVO.WELSAVOSettingsInfo))!.GetValue(null));
+        }
+        finally
+        {
+            context.Unload();
+        }
     }
 
     [Fact]

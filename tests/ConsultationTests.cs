@@ -193,7 +193,9 @@ public class ConsultationTests
     {
         using var t = Consult.Live(platform);
         Assert.True(t.S.Control.ConsultationMemberChanged(new WELSAVOConsultationMemberInfo { Id = "D04", Name = "Dr. Liu" }));
-        foreach (var kind in new[] { "Local 160x120 D01", "Remote 128x96 D02", "Remote 128x96 D04", "Ultrasound 200x150", "Camera 96x72" })
+        // D041's frames are its own, though its id begins with D04.
+        Assert.True(t.S.Control.ConsultationMemberChanged(new WELSAVOConsultationMemberInfo { Id = "D041", Name = "Dr. Sun" }));
+        foreach (var kind in new[] { "Local 160x120 D01", "Remote 128x96 D02", "Remote 128x96 D04 Dr. Liu", "Remote 128x96 D041 Dr. Sun", "Ultrasound 200x150", "Camera 96x72" })
         {
             Assert.True(StandIn.WaitFor(() => t.FrameCount(kind) > 0), kind);
         }

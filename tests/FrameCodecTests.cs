@@ -19,7 +19,9 @@ public class FrameCodecTests
     public void EncodeCompressDecode()
     {
         var encoder = new WELSAVOAlsarenImageEncoder();
-        var image = encoder.Encode(Gradient(320, 960));
+        using var frame = Gradient(320, 960);
+        var image = encoder.Encode(frame);
+        Assert.NotEqual(IntPtr.Zero, frame.Handle);
         Assert.Equal(0, image.Index);
         Assert.Equal((320, 960), (image.Width, image.Height));
         Assert.Equal(new byte[] { 0xFF, 0xD8 }, image.ImageData.Take(2));

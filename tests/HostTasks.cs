@@ -67,6 +67,7 @@ public class ExecuteProbeApplicationSettingTask() : HostTask(WELSAVORemoteMainte
 public class ExecuteSystemSettingTask() : HostTask(WELSAVORemoteMaintenanceType.ExecuteSystemSetting, WELSAVOTaskType.UpdateSystemSetting), IExecuteSystemSettingTask;
 public class ExecutePrinterSettingTask() : HostTask(WELSAVORemoteMaintenanceType.ExecutePrinterSetting, WELSAVOTaskType.UpdatePrinterSetting), IExecutePrinterSettingTask;
 public class UpdateMonitorRGBTask() : HostTask(WELSAVORemoteMaintenanceType.UpdateMonitorRGB, WELSAVOTaskType.UpdateMonitorRGB), IUpdateMonitorRGBTask;
+public class PrinterAndMonitorTask() : HostTask(WELSAVORemoteMaintenanceType.ExecutePrinterSetting, WELSAVOTaskType.UpdatePrinterSetting), IExecutePrinterSettingTask, IUpdateMonitorRGBTask;
 
 public static class HostTasks
 {

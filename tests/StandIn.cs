@@ -64,6 +64,13 @@ public sealed class StandIn : IDisposable
         }));
     }
 
+    /// <summary>Stops the helper started as Android does, as when it goes down.</summary>
+    public void StopHelper()
+    {
+        _androidHelper!.Kill();
+        _androidHelper.WaitForExit();
+    }
+
     public IFISConnect Connect => Proxy!.GetWELSAVOConnect();
 
     public DeviceStatus Logon(string account = "device01", string password = "pass01")

@@ -69,6 +69,18 @@ public class UpgradeTests
     }
 
     [Fact]
+    public void DownloadFailsWhenTheHelperCannotBeReached()
+    {
+        using var standIn = StandIn.Enable(WELSAVOPlatform.Android);
+        standIn.Logon();
+        var upgrader = standIn.Proxy!.GetWELSAVOUpgrader();
+        using var upgrade = new Upgrade(upgrader);
+        standIn.StopHelper();
+        upgrader.DownloadPackage("2.1.0", Path.Combine(standIn.Folder, "package.zip"));
+        Assert.Equal(new[] { WELSAVOUpgradeResultType.DownloadFailed }, upgrade.Results);
+    }
+
+    [Fact]
     public void UpgradeOnWindowsMovesThePackageInAndRestartsTheHelper()
     {
         using var standIn = StandIn.Enable();

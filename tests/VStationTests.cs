@@ -78,4 +78,26 @@ public class VStationTests
         }
         Assert.False(station.TestConnection());
     }
+
+    [Fact]
+    public void AStationNotTakenWhileTheHelperWasDownIsSentAgain()
+    {
+        using var s = StandIn.Enable(WELSAVOPlatform.Android);
+        var station = s.Proxy!.GetFISvStation();
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+        try
+        {
+            s.StopHelper();
+            station.UpdatevStation("127.0.0.1", port, 2000);
+            s.StartHelper();
+            station.UpdatevStation("127.0.0.1", port, 2000);
+            Assert.True(station.TestConnection());
+        }
+        finally
+        {
+            listener.Stop();
+        }
+    }
 }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.Json;
 using MelmeNix.Vid;
 using MelmeNix.Vid.Visuals;
@@ -64,6 +65,13 @@ public class VidTests
         Assert.Equal(new byte[] { 1, 2, 250 }, opened.ExtendedData);
         var back = Enumerable.Range(0, 3).Select(opened.GetImage).ToList();
         for (var i = 0; i < 3; i++) AssertSameImage(images[i], back[i]);
+
+        // Bytes that arrive after their call gave up are not taken for the next index.
+        s.Control.VidImageBytesLate(800);
+        Assert.Null(opened.GetImage(0));
+        Thread.Sleep(600);
+        s.Control.VidImageBytesLate(100);
+        AssertSameImage(images[1], opened.GetImage(1));
     }
 
     [Theory]
@@ -98,9 +106,24 @@ public class VidTests
             { new("Exam", "Size"), new WELSAVOVidUlongValueElement(ulong.MaxValue) },
             { new("Exam", "Flag"), new WELSAVOVidByteValueElement(200) },
         });
-        var back = WELSAVOVidExtendedData.FromBytes(data.ToBytes());
+        var bytes = data.ToBytes();
+        // Read back where the decimal separator is a comma.
+        var culture = CultureInfo.CurrentCulture;
+        var commaDecimal = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        (commaDecimal.NumberFormat.NumberDecimalSeparator, commaDecimal.NumberFormat.NumberGroupSeparator) = (",", ".");
+        CultureInfo.CurrentCulture = commaDecimal;
+        WELSAVOVidExtendedData back;
+        try
+        {
+            back = WELSAVOVidExtendedData.FromBytes(bytes);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         Assert.Equal(data.Data.Select(p => (p.Key.Group, p.Key.Element, p.Value.Type, p.Value.GetValue())),
             back.Data.Select(p => (p.Key.Group, p.Key.Element, p.Value.Type, p.Value.GetValue())));
+        Assert.Equal("Liver 2", back.Data[new WELSAVOVidTag("Exam", "Name")].GetValue());
 
         var carotid = new WELSAVOAlsarenCarotidExtendedData(3.5f, WELSAVOCarotidType.Right, WELSAVOCarotidDirection.BottomToTop).ToBytes();
         Assert.True(WELSAVOAlsarenCarotidExtendedData.IsCarotid(carotid));

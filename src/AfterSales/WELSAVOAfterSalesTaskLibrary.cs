@@ -39,10 +39,8 @@ namespace MelmeNix.AfterSales
             var interfaces = Assembly.GetExecutingAssembly().GetTypes().Where(x => type.IsAssignableFrom(x) && x != type && x.IsInterface);
             foreach (var interfaceType in interfaces)
             {
-                // Only each instance's first matching interface counts, so a class implementing
-                // two task interfaces covers just one of them.
-                if (!AfterSalesCommands.Any(c =>
-                    c.GetType().GetInterfaces().FirstOrDefault(x => type.IsAssignableFrom(x) && x != type && x.IsInterface) == interfaceType))
+                // Every interface an instance implements counts, so one class may cover several.
+                if (!AfterSalesCommands.Any(c => interfaceType.IsInstanceOfType(c)))
                 {
                     // Throws on the first unimplemented interface found.
                     throw new NotImplementedException(interfaceType.Name + " not implemented");

@@ -173,10 +173,8 @@ namespace MelmeNix.Consultation
                             {
                                 return;
                             }
-                            // The key is found by substring match on the reader name, so one user
-                            // id that is contained in another can match the wrong entry; the first
-                            // match in dictionary order wins.
-                            var remoteImageKey = _remoteImageList.FirstOrDefault(x => fileReader.Name.Contains(x.Key)).Key;
+                            // The key is the user id whose reader name this is exactly.
+                            var remoteImageKey = _remoteImageList.FirstOrDefault(x => fileReader.Name == "RemoteVideoImageTransferFolderForConsultation_" + x.Key).Key;
                             if (string.IsNullOrWhiteSpace(remoteImageKey))
                             {
                                 return;
@@ -189,7 +187,12 @@ namespace MelmeNix.Consultation
                             // until that member appears.
                             if (remoteImage.ConsultationMemberInfo == null)
                             {
-                                var consultationMemberInfo = _consultaitonMemberList.FirstOrDefault(x => x.Id == remoteImageKey);
+                                WELSAVOConsultationMemberInfo consultationMemberInfo;
+                                // The member list is changed under the lock by the member and join handlers.
+                                lock (_lock)
+                                {
+                                    consultationMemberInfo = _consultaitonMemberList.FirstOrDefault(x => x.Id == remoteImageKey);
+                                }
                                 if (consultationMemberInfo == null)
                                 {
                                     return;

@@ -881,9 +881,14 @@ namespace MelmeNix.Consultation
         {
             if (!_remoteImageList.ContainsKey(remoteImage.UserId))
             {
+                WELSAVOConsultationMemberInfo consultationMemberInfo;
+                lock (_lock)
+                {
+                    consultationMemberInfo = _consultaitonMemberList.FirstOrDefault(x => x.Id == remoteImage.UserId);
+                }
                 _remoteImageList.TryAdd(remoteImage.UserId, new WELSAVOConsultationVideoFrameData()
                 {
-                    ConsultationMemberInfo = _consultaitonMemberList.FirstOrDefault(x => x.Id == remoteImage.UserId),
+                    ConsultationMemberInfo = consultationMemberInfo,
                     VideoFrameData = new WELSAVOVideoFrameData(remoteImage.Width, remoteImage.Height, null),
                 });
             }
@@ -1149,7 +1154,7 @@ namespace MelmeNix.Consultation
         /// <summary>
         /// The pipe name is the fixed prefix plus the user id, for example
         /// "PipeForConsultationRemoteVideoFrameData_" followed by the id. The remote-frame handler
-        /// finds the user by searching for the id inside this name.
+        /// finds the user whose id completes this name.
         /// </summary>
         private void StartNewRemoteVideoPipeServer(WELSAVORemoteImageSize imageSize)
         {
@@ -1322,9 +1327,8 @@ namespace MelmeNix.Consultation
                 }
 
                 var pipeServer = sender as PipeServer;
-                // This is a substring match of the user id inside the pipe name, not an exact key
-                // lookup.
-                var remoteImageKey = _remoteImageList.FirstOrDefault(x => pipeServer.PipeName.Contains(x.Key)).Key;
+                // The key is the user id whose pipe name this is exactly.
+                var remoteImageKey = _remoteImageList.FirstOrDefault(x => pipeServer.PipeName == $"PipeForConsultationRemoteVideoFrameData_{x.Key}").Key;
                 if (!string.IsNullOrWhiteSpace(remoteImageKey))
                 {
                     var remoteImage = _remoteImageList[remoteImageKey];
@@ -1333,7 +1337,12 @@ namespace MelmeNix.Consultation
                         // Fills in member info that was missing when the holder was created, for
                         // example when the frame size was reported before the member list arrived.
                         // Until the member appears, frames are dropped.
-                        var consultationMemberInfo = _consultaitonMemberList.FirstOrDefault(x => x.Id == remoteImageKey);
+                        WELSAVOConsultationMemberInfo consultationMemberInfo;
+                        // The member list is changed under the lock by the member and join handlers.
+                        lock (_lock)
+                        {
+                            consultationMemberInfo = _consultaitonMemberList.FirstOrDefault(x => x.Id == remoteImageKey);
+                        }
                         if (consultationMemberInfo != null)
                         {
                             remoteImage.ConsultationMemberInfo = consultationMemberInfo;

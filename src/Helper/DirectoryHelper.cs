@@ -101,9 +101,11 @@ namespace MelmeNix.Helper
                 DirectoryInfo[] dirs = dir.GetDirectories();
                 foreach (DirectoryInfo subDir in dirs)
                 {
-                    // A failing subfolder logs and returns false inside its own call, but that
-                    // result is dropped here, so the outer call can still return true.
-                    CopyDirectory(subDir.FullName, destDir);
+                    // A failing subfolder logs inside its own call and fails this one too.
+                    if (!CopyDirectory(subDir.FullName, destDir))
+                    {
+                        return false;
+                    }
                 }
             }
             catch (Exception ex)
@@ -144,9 +146,11 @@ namespace MelmeNix.Helper
                     foreach (var dir in dires)
                     {
                         string destDir = Path.Combine(destPath, dir.Name);
-                        // The recursive result is ignored, so a failure deeper down does not turn
-                        // this call's result to false.
-                        CopyDirectoryContent(dir.FullName, destDir);
+                        // A failure deeper down turns this call's result to false.
+                        if (!CopyDirectoryContent(dir.FullName, destDir))
+                        {
+                            return false;
+                        }
                     }
                 }
             }
@@ -185,7 +189,10 @@ namespace MelmeNix.Helper
                     foreach (var dir in dires)
                     {
                         string destDir = Path.Combine(destPath, dir.Name);
-                        CopyDirectoryContent(dir.FullName, destDir, fileExtensions);
+                        if (!CopyDirectoryContent(dir.FullName, destDir, fileExtensions))
+                        {
+                            return false;
+                        }
                     }
                 }
             }

@@ -27,7 +27,7 @@ namespace MelmeNix.Helper
             bool isRunSuccess;
             do
             {
-                Process process = new Process()
+                using Process process = new Process()
                 {
                     StartInfo =
                     {
@@ -44,7 +44,7 @@ namespace MelmeNix.Helper
                 process.Start();
                 processId = process.Id;
 
-                Process p = IsProcessExist(processId);
+                using Process p = IsProcessExist(processId);
                 isRunSuccess = p != null;
                 if (!isRunSuccess && errorCount < 5)
                 {
@@ -65,7 +65,7 @@ namespace MelmeNix.Helper
             int count = 10;
             while (count > 0)
             {
-                Process process = IsProcessExist(processId);
+                using Process process = IsProcessExist(processId);
                 if (process != null)
                 {
                     count--;

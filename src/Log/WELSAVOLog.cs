@@ -478,6 +478,7 @@ namespace MelmeNix.Log
                     _timer.Elapsed -= OnElapsed;
                     _timer.Enabled = false;
                     _timer.Dispose();
+                    _logWriter?.Dispose();
 
                     _disposed = true;
                 }

@@ -11,34 +11,35 @@ namespace MelmeNix.Notification
         private static WELSAVONotificationPool? _notificaitonPool;
         private readonly ConcurrentQueue<WELSAVONotificationArgs?> _welsavoNotificationQueue;
         private bool _disposed;
+        private int _generation;
 
         public event EventHandler<WELSAVONotificationArgs?>? NotificationReceived;
         /// <summary>
-        /// Lazy creation without a lock; concurrent first access may build two instances.
+        /// Lazy creation; concurrent first access may build two instances, but all get the one stored.
         /// </summary>
-        public static WELSAVONotificationPool Instance => _notificaitonPool ??= new WELSAVONotificationPool();
+        public static WELSAVONotificationPool Instance => LazyInitializer.EnsureInitialized(ref _notificaitonPool);
         public WELSAVONotificationPool()
         {
             _welsavoNotificationQueue = new ConcurrentQueue<WELSAVONotificationArgs?>();
         }
 
         /// <summary>
-        /// Each call starts another drain loop; calling it again without Dispose leaves two loops
-        /// running.
+        /// Each call starts another drain loop; a loop ends once a later call has started its own.
         /// </summary>
         public void Initialize()
         {
             _disposed = false;
+            var generation = Interlocked.Increment(ref _generation);
 
             Task.Factory.StartNew(() =>
             {
-                while (!_disposed)
+                while (!_disposed && generation == _generation)
                 {
                     try
                     {
                         // Checks _disposed after each dequeue, so an item taken just as disposal
                         // happens is discarded instead of delivered.
-                        while (_welsavoNotificationQueue.TryDequeue(out var welsavoNotificationArgs) && !_disposed)
+                        while (generation == _generation && _welsavoNotificationQueue.TryDequeue(out var welsavoNotificationArgs) && !_disposed)
                         {
                             NotificationReceived?.Invoke(this, welsavoNotificationArgs);
                         }

@@ -177,6 +177,7 @@ namespace MelmeNix.Upgrade
                         if (!Directory.Exists(windowsUpgradePakageFolderPath))
                         {
                             WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod().DeclaringType.Name}.{MethodBase.GetCurrentMethod().Name}, 错误信息：Upgrade Failed:{windowsUpgradePakageFolderPath} is not exist"));
+                            ResultEventRaised?.Invoke(this, WELSAVOUpgradeResultType.UpgradeFailed);
                             return;
                         }
 
@@ -188,6 +189,7 @@ namespace MelmeNix.Upgrade
                         if (!Directory.Exists(androidUpgradePakageFolderPath))
                         {
                             WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod().DeclaringType.Name}.{MethodBase.GetCurrentMethod().Name}, 错误信息：Upgrade Failed:{androidUpgradePakageFolderPath} is not exist"));
+                            ResultEventRaised?.Invoke(this, WELSAVOUpgradeResultType.UpgradeFailed);
                             return;
                         }
 
@@ -271,6 +273,8 @@ namespace MelmeNix.Upgrade
             {
                 WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod().DeclaringType.Name}.{MethodBase.GetCurrentMethod().Name}, 错误信息：{ex}"));
                 _isDownloading = false;
+                _isUpgrading = false;
+                ResultEventRaised?.Invoke(this, WELSAVOUpgradeResultType.DownloadFailed);
             }
         }
         public void Cancel()

@@ -93,5 +93,9 @@ namespace MelmeNix.Vid
 
         public string Element { get; set; }
 
+        /// <summary>Tags with the same group and element are the same key.</summary>
+        public override bool Equals(object obj) => obj is WELSAVOVidTag tag && tag.Group == Group && tag.Element == Element;
+
+        public override int GetHashCode() => HashCode.Combine(Group, Element);
     }
 }

@@ -46,14 +46,17 @@ namespace MelmeNix.Vid {
                     using (var skWStream = new SKDynamicMemoryWStream ()) {
                         skPxmp.Encode (skWStream, SKEncodedImageFormat.Jpeg, (int) compressLevel);
 
-                        return skWStream.CopyToData ().ToArray ();
+                        using (var skData = skWStream.CopyToData ()) {
+                            return skData.ToArray ();
+                        }
                     }
                 } catch (Exception ex) {
                     throw new Exception (string.Format ("ImageToBytes error:{0}", ex));
                 } finally {
-                    // This disposes whichever bitmap was encoded. When no resize happened, that is
-                    // the caller's own bitmap, so it is unusable after Encode returns.
-                    resizeImage.Dispose ();
+                    // Only the resized copy is disposed; the caller's own bitmap stays usable.
+                    if (resizeImage != image) {
+                        resizeImage.Dispose ();
+                    }
                 }
             } catch (Exception) {
             }
@@ -126,7 +129,9 @@ namespace MelmeNix.Vid {
                                 // ImageToBytes.
                                 skPxmp.Encode(skWStream, SKEncodedImageFormat.Jpeg, 50);
 
-                                resultImageData = skWStream.CopyToData().ToArray();
+                                using (var skData = skWStream.CopyToData()) {
+                                    resultImageData = skData.ToArray();
+                                }
                             }
                         } catch (Exception ex) {
                             throw new Exception(string.Format("Compress error:{0}", ex));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using MelmeNix.Vid.TransVid;
@@ -105,7 +106,7 @@ namespace MelmeNix.Vid
                 }
 
                 // The cache is a stack, so if several payloads arrive before GetImage reads, the
-                // most recent one is popped first and older ones stay queued for later calls.
+                // most recent one is popped first and the next GetImage drops the older ones.
                 _fileReaderReceiveCache[id].Push(e);
             }
             catch (Exception exception)
@@ -270,10 +271,9 @@ namespace MelmeNix.Vid
         private TransVidValue ConvertIFISVidValueToTransVidValue(IFISVidValue welsavoVidValue)
         {
             if (welsavoVidValue == null) return null;
-            // Values are sent as strings and parsed back by Type in
-            // ConvertTransVidValueToIFISVidValue, so ToString must produce text that the matching
-            // Parse accepts; for example a double 1.5 goes out as "1.5".
-            return new TransVidValue(welsavoVidValue.Type, welsavoVidValue.GetValue().ToString());
+            // Values are sent as invariant-culture strings and parsed back by Type in
+            // ConvertTransVidValueToIFISVidValue; for example a double 1.5 goes out as "1.5".
+            return new TransVidValue(welsavoVidValue.Type, Convert.ToString(welsavoVidValue.GetValue(), CultureInfo.InvariantCulture));
         }
 
         internal byte[] ConvertWELSAVOAlsarenCameraExtendedDataToBytes(string welsavoAlsarenCameraExtendedDataId)
@@ -420,6 +420,8 @@ namespace MelmeNix.Vid
 
         internal WELSAVOAlsarenImage GetImage(string id, int index)
         {
+            // Bytes left by an earlier call that timed out are dropped, so only this index's are taken.
+            if (_fileReaderReceiveCache.TryGetValue(id, out var staleImages)) staleImages.Clear();
             var transAlsarenImage = _vidService.GetImage(id, index);
             if (transAlsarenImage == null) return null;
             byte[] image =null;
@@ -644,17 +646,17 @@ namespace MelmeNix.Vid
             switch (transVidValue.Type)
             {
                 case WELSAVOValueType.String: return new WELSAVOVidStringValueElement(value);
-                // Parsing uses the current culture and throws on malformed or out-of-range text,
+                // Parsing uses the invariant culture and throws on malformed or out-of-range text,
                 // for example "300" as Byte.
-                case WELSAVOValueType.Integer: return new WELSAVOVidIntegerValueElement(int.Parse(value));
-                case WELSAVOValueType.Double: return new WELSAVOVidDoubleValueElement(double.Parse(value));
-                case WELSAVOValueType.Float: return new WELSAVOVidFloatValueElement(float.Parse(value));
-                case WELSAVOValueType.Uint: return new WELSAVOVidUintValueElement(uint.Parse(value));
-                case WELSAVOValueType.Short: return new WELSAVOVidShortValueElement(short.Parse(value));
-                case WELSAVOValueType.Ushort: return new WELSAVOVidUshortValueElement(ushort.Parse(value));
-                case WELSAVOValueType.Long: return new WELSAVOVidLongValueElement(long.Parse(value));
-                case WELSAVOValueType.Ulong: return new WELSAVOVidUlongValueElement(ulong.Parse(value));
-                case WELSAVOValueType.Byte: return new WELSAVOVidByteValueElement(byte.Parse(value));
+                case WELSAVOValueType.Integer: return new WELSAVOVidIntegerValueElement(int.Parse(value, CultureInfo.InvariantCulture));
+                case WELSAVOValueType.Double: return new WELSAVOVidDoubleValueElement(double.Parse(value, CultureInfo.InvariantCulture));
+                case WELSAVOValueType.Float: return new WELSAVOVidFloatValueElement(float.Parse(value, CultureInfo.InvariantCulture));
+                case WELSAVOValueType.Uint: return new WELSAVOVidUintValueElement(uint.Parse(value, CultureInfo.InvariantCulture));
+                case WELSAVOValueType.Short: return new WELSAVOVidShortValueElement(short.Parse(value, CultureInfo.InvariantCulture));
+                case WELSAVOValueType.Ushort: return new WELSAVOVidUshortValueElement(ushort.Parse(value, CultureInfo.InvariantCulture));
+                case WELSAVOValueType.Long: return new WELSAVOVidLongValueElement(long.Parse(value, CultureInfo.InvariantCulture));
+                case WELSAVOValueType.Ulong: return new WELSAVOVidUlongValueElement(ulong.Parse(value, CultureInfo.InvariantCulture));
+                case WELSAVOValueType.Byte: return new WELSAVOVidByteValueElement(byte.Parse(value, CultureInfo.InvariantCulture));
             }
 
             // An unknown type yields null, and the caller then skips that tag.

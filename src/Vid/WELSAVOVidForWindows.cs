@@ -3,6 +3,7 @@ using MelmeNix.Vid.Visuals;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -276,10 +277,10 @@ namespace MelmeNix.Vid
         {
             if (welsavoVidValue == null) return null;
 
-            // The value is flattened to its ToString() text plus its type.
+            // The value is flattened to its invariant-culture text plus its type.
             // ConvertTransVidValueToIFISVidValue parses it back, so both directions must agree on
             // the format.
-            return new TransVidValue(welsavoVidValue.Type, welsavoVidValue.GetValue().ToString());
+            return new TransVidValue(welsavoVidValue.Type, Convert.ToString(welsavoVidValue.GetValue(), CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -484,7 +485,8 @@ namespace MelmeNix.Vid
         {
             // The RPC call returns only the image metadata and its byte length. The pixel data
             // arrives separately through this id's PipeServer and is collected from the receive
-            // cache below.
+            // cache below. Buffers left by an earlier call that timed out are dropped first.
+            if (_pipeServerReceiveCache.TryGetValue(id, out var staleImages)) staleImages.Clear();
             TransAlsarenImage transAlsarenImage = _vidService.GetImage(id, index);
             if (transAlsarenImage == null)
             {
@@ -811,8 +813,8 @@ namespace MelmeNix.Vid
                 return null;
             }
 
-            // Values travel as strings, because the outgoing conversion uses
-            // GetValue().ToString(). Each case parses with the current culture and throws
+            // Values travel as strings, because the outgoing conversion writes GetValue() as
+            // invariant-culture text. Each case parses with the invariant culture and throws
             // FormatException or OverflowException on text that does not fit the type, for example
             // "300" as Byte.
             string value = transVidValue.Value.ToString();
@@ -821,23 +823,23 @@ namespace MelmeNix.Vid
                 case WELSAVOValueType.String:
                     return new WELSAVOVidStringValueElement(value);
                 case WELSAVOValueType.Integer:
-                    return new WELSAVOVidIntegerValueElement(int.Parse(value));
+                    return new WELSAVOVidIntegerValueElement(int.Parse(value, CultureInfo.InvariantCulture));
                 case WELSAVOValueType.Double:
-                    return new WELSAVOVidDoubleValueElement(double.Parse(value));
+                    return new WELSAVOVidDoubleValueElement(double.Parse(value, CultureInfo.InvariantCulture));
                 case WELSAVOValueType.Float:
-                    return new WELSAVOVidFloatValueElement(float.Parse(value));
+                    return new WELSAVOVidFloatValueElement(float.Parse(value, CultureInfo.InvariantCulture));
                 case WELSAVOValueType.Uint:
-                    return new WELSAVOVidUintValueElement(uint.Parse(value));
+                    return new WELSAVOVidUintValueElement(uint.Parse(value, CultureInfo.InvariantCulture));
                 case WELSAVOValueType.Short:
-                    return new WELSAVOVidShortValueElement(short.Parse(value));
+                    return new WELSAVOVidShortValueElement(short.Parse(value, CultureInfo.InvariantCulture));
                 case WELSAVOValueType.Ushort:
-                    return new WELSAVOVidUshortValueElement(ushort.Parse(value));
+                    return new WELSAVOVidUshortValueElement(ushort.Parse(value, CultureInfo.InvariantCulture));
                 case WELSAVOValueType.Long:
-                    return new WELSAVOVidLongValueElement(long.Parse(value));
+                    return new WELSAVOVidLongValueElement(long.Parse(value, CultureInfo.InvariantCulture));
                 case WELSAVOValueType.Ulong:
-                    return new WELSAVOVidUlongValueElement(ulong.Parse(value));
+                    return new WELSAVOVidUlongValueElement(ulong.Parse(value, CultureInfo.InvariantCulture));
                 case WELSAVOValueType.Byte:
-                    return new WELSAVOVidByteValueElement(byte.Parse(value));
+                    return new WELSAVOVidByteValueElement(byte.Parse(value, CultureInfo.InvariantCulture));
                 default:
                     break;
             }

@@ -53,6 +53,8 @@ namespace MelmeNix.vStation
             }
             catch (Exception e)
             {
+                // Forgotten, so a retry with the same station is sent again.
+                _ipAddress = null;
                 WELSAVO.WELSAVOLogInfoNotificated?.Invoke(null, new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Error, $"错误方法名：{MethodBase.GetCurrentMethod().DeclaringType.Name}.{MethodBase.GetCurrentMethod().Name}, 错误信息：{e}"));
             }
         }

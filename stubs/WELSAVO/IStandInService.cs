@@ -14,5 +14,8 @@ namespace WELSAVOStandIn
 
         /// <summary>What the helper was sent under the key, each as JSON, oldest first.</summary>
         string[] Recorded(string key);
+
+        /// <summary>The next Vid GetImage answers at once and sends its bytes after the delay, as a slow helper does.</summary>
+        void VidImageBytesLate(int milliseconds);
     }
 }

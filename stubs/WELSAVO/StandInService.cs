@@ -1,6 +1,7 @@
 // Stand-in for the helper process WELSAVO.exe, written for this project: its own service.
 using System.Text.Json;
 using MelmeNix.Notification;
+using WELSAVOStandIn.Services;
 
 namespace WELSAVOStandIn
 {
@@ -14,6 +15,11 @@ namespace WELSAVOStandIn
         public string[] Recorded(string key)
         {
             return Host.Recorded(key);
+        }
+
+        public void VidImageBytesLate(int milliseconds)
+        {
+            VidService.NextImageBytesDelay = milliseconds;
         }
     }
 }

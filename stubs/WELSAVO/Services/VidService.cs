@@ -15,6 +15,9 @@ namespace WELSAVOStandIn.Services
     {
         private readonly ConcurrentDictionary<string, VidFile> _files = new();
 
+        /// <summary>Set through StandInService; taken by the next GetImage.</summary>
+        internal static int NextImageBytesDelay;
+
         public WELSAVOAlsarenImageData CreateWELSAVOAlsarenImageData(string filePath)
         {
             var file = Create(filePath, false);
@@ -100,7 +103,15 @@ namespace WELSAVOStandIn.Services
             {
                 if (index < 0 || index >= file.Content.Images.Count) return null;
                 var image = file.Content.Images[index];
-                file.Channel.Send(image.Data);
+                var delay = Interlocked.Exchange(ref NextImageBytesDelay, 0);
+                if (delay > 0)
+                {
+                    Task.Delay(delay).ContinueWith(_ => file.Channel.Send(image.Data));
+                }
+                else
+                {
+                    file.Channel.Send(image.Data);
+                }
                 return image.Header;
             }
         }
