@@ -69,7 +69,7 @@ public class VidTests
         // Bytes that arrive after their call gave up are not taken for the next index.
         s.Control.VidImageBytesLate(800);
         Assert.Null(opened.GetImage(0));
-        Thread.Sleep(600);
+        Thread.Sleep(1000);
         s.Control.VidImageBytesLate(100);
         AssertSameImage(images[1], opened.GetImage(1));
     }

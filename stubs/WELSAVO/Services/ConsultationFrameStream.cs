@@ -32,14 +32,16 @@ namespace WELSAVOStandIn.Services
                 _cts?.Cancel();
                 cts = _cts = new CancellationTokenSource();
             }
-            Task.Run(() =>
+            // A thread of its own: the loop waits between frames and would starve the pool that
+            // the pipe's connect needs.
+            Task.Factory.StartNew(() =>
             {
                 for (var n = 0; !cts.IsCancellationRequested; n++)
                 {
                     Send(CameraPreview.Frame(width, height, n), cts.Token);
                     cts.Token.WaitHandle.WaitOne(100);
                 }
-            });
+            }, TaskCreationOptions.LongRunning);
         }
 
         public void Stop()
