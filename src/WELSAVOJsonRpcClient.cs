@@ -61,8 +61,8 @@ namespace MelmeNix
             // must run before calling Start again or duplicate proxies will build up.
             _client = new JsonRpcClient();
             // The helper's RPC endpoint is fixed to loopback port 8090.
-            var engin = new JsonRpcHttpClientEngine(@"http://127.0.0.1:8090/");
-            _client.UseEngine(engin);
+            var engine = new JsonRpcHttpClientEngine(@"http://127.0.0.1:8090/");
+            _client.UseEngine(engine);
             var connectService = _client.CreateProxy<IConnectionService>();
             _services.Add(connectService);
 

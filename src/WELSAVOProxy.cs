@@ -209,7 +209,7 @@ namespace MelmeNix
                 {
                     // The flags are read before the update calls below, so the connection is told
                     // the same values that drove them.
-                    var featureEnableds = new WELSAVOFeatureSettings
+                    var featureSettings = new WELSAVOFeatureSettings
                     {
                         AfterSalesEnabled = WELSAVOSettings.Instance.AfterSalesEnabled,
                         ConsultationEnabled = WELSAVOSettings.Instance.ConsultationEnabled,
@@ -229,7 +229,7 @@ namespace MelmeNix
                     UpdateLorvizo();
                     UpdateTeaching();
 
-                    _welsavoConnect.UpdateFeatures(featureEnableds);
+                    _welsavoConnect.UpdateFeatures(featureSettings);
 
                     OnFeatureUpdated();
                 }

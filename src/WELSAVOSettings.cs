@@ -40,10 +40,10 @@ namespace MelmeNix
 
             try
             {
-                var jsonTest = File.ReadAllText(filePath);
+                var json = File.ReadAllText(filePath);
                 // Parse errors are swallowed so that a corrupt file falls back to the defaults.
                 // Those defaults then overwrite the file.
-                Instance = JsonSerializer.Deserialize<WELSAVOSettings>(jsonTest);
+                Instance = JsonSerializer.Deserialize<WELSAVOSettings>(json);
                 return true;
             }
             catch  { }
@@ -57,8 +57,8 @@ namespace MelmeNix
         public void Save()
         {
             var filePath = Path.Combine(WELSAVO.UltrasoundMachineInfo.WELSAVOFolder, "WELSAVOSettings.json");
-            var jsonTest = JsonSerializer.Serialize(WELSAVOSettings.Instance, new JsonSerializerOptions {WriteIndented = true});
-            File.WriteAllText(filePath, jsonTest);
+            var json = JsonSerializer.Serialize(WELSAVOSettings.Instance, new JsonSerializerOptions {WriteIndented = true});
+            File.WriteAllText(filePath, json);
         }
     }
 }

@@ -131,19 +131,19 @@ namespace MelmeNix.Helper
                     //目的地址不存在则创建
                     CreateDirectory(destPath);
 
-                    DirectoryInfo dirictoryInfo = new DirectoryInfo(sourcePath);
+                    DirectoryInfo directoryInfo = new DirectoryInfo(sourcePath);
 
 
                     //文件拷贝
-                    FileInfo[] files = dirictoryInfo.GetFiles();
+                    FileInfo[] files = directoryInfo.GetFiles();
                     foreach (System.IO.FileInfo file in files)
                     {
                         file.CopyTo(Path.Combine(destPath, file.Name), true);
                     }
 
                     //文件夹拷贝
-                    DirectoryInfo[] dires = dirictoryInfo.GetDirectories();
-                    foreach (var dir in dires)
+                    DirectoryInfo[] directories = directoryInfo.GetDirectories();
+                    foreach (var dir in directories)
                     {
                         string destDir = Path.Combine(destPath, dir.Name);
                         // A failure deeper down turns this call's result to false.
@@ -175,18 +175,18 @@ namespace MelmeNix.Helper
                     //目的地址不存在则创建
                     CreateDirectory(destPath);
 
-                    DirectoryInfo dirictoryInfo = new DirectoryInfo(sourcePath);
+                    DirectoryInfo directoryInfo = new DirectoryInfo(sourcePath);
 
                     //文件拷贝
-                    FileInfo[] files = dirictoryInfo.GetFiles().Where(f => fileExtensions.Contains(f.Extension)).ToArray();
+                    FileInfo[] files = directoryInfo.GetFiles().Where(f => fileExtensions.Contains(f.Extension)).ToArray();
                     foreach (System.IO.FileInfo file in files)
                     {
                         file.CopyTo(Path.Combine(destPath, file.Name), true);
                     }
 
                     //文件夹拷贝
-                    DirectoryInfo[] dires = dirictoryInfo.GetDirectories();
-                    foreach (var dir in dires)
+                    DirectoryInfo[] directories = directoryInfo.GetDirectories();
+                    foreach (var dir in directories)
                     {
                         string destDir = Path.Combine(destPath, dir.Name);
                         if (!CopyDirectoryContent(dir.FullName, destDir, fileExtensions))

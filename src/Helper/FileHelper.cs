@@ -156,10 +156,10 @@ namespace MelmeNix.Helper
         {
             if (Directory.Exists(folderPath))
             {
-                DirectoryInfo dirictoryInfo = new DirectoryInfo(folderPath);
+                DirectoryInfo directoryInfo = new DirectoryInfo(folderPath);
                 // Only the top folder is searched; the match includes the dot and is
                 // case-sensitive.
-                return dirictoryInfo.GetFiles().Where(f => f.Extension == extension);
+                return directoryInfo.GetFiles().Where(f => f.Extension == extension);
             }
 
             return new FileInfo[] { };

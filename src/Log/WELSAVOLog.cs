@@ -264,13 +264,13 @@ namespace MelmeNix.Log
                             string createTime = GetCreateTime(fileName);
                             // Names that are not 14 characters give null, TryParse fails, and
                             // those files are never uploaded.
-                            if (DateTime.TryParse(createTime, out DateTime resultAtOnce))
+                            if (DateTime.TryParse(createTime, out DateTime createDateTime))
                             {
                                 DateTime currentDateTime = DateTime.Now;
                                 // Example: with RuleType 24, a file named for 08:00:00 on one day
                                 // is uploaded only after 08:00:00 the next day. With RuleType 0,
                                 // any file older than now qualifies.
-                                if ((currentDateTime - resultAtOnce) >
+                                if ((currentDateTime - createDateTime) >
                                     TimeSpan.FromHours(_welsavoUploadLogRule.RuleType)) // 如果当前时间和log创建的时间相差超过RuleType小时，则记录
                                 {
                                     needUploadFiles.Add(file);
@@ -406,7 +406,7 @@ namespace MelmeNix.Log
                         //检查当前使用的日志
                         UpdateCurrentLogFile();
 
-                        string message = RecombinateMessage(logEventArgs);
+                        string message = FormatMessage(logEventArgs);
                         _logWriter.WriteLine(message);
                         // Flushes each line so an upload started from another thread sees complete
                         // lines.
@@ -428,9 +428,9 @@ namespace MelmeNix.Log
             }
         }
 
-        private string RecombinateMessage(WELSAVOLogEventArgs logEventAtgs)
+        private string FormatMessage(WELSAVOLogEventArgs logEventArgs)
         {
-            if (logEventAtgs == null)
+            if (logEventArgs == null)
             {
                 return null;
             }
@@ -440,8 +440,8 @@ namespace MelmeNix.Log
             // Produces lines like "[yyyy-MM-dd HH:mm:ss fff]-Info-[Thread:N]message". Milliseconds
             // are padded to 3 digits, e.g. 7 becomes 007.
             sb.Append($"[{dateTime:yyyy-MM-dd HH:mm:ss} {dateTime.Millisecond:d3}]-");
-            string msg = logEventAtgs.Msg;
-            switch (logEventAtgs.LogType)
+            string msg = logEventArgs.Msg;
+            switch (logEventArgs.LogType)
             {
                 case WELSAVODeviceLogCategory.Info:
                     sb.Append(InfoTag);

@@ -8,7 +8,7 @@ namespace MelmeNix.Notification
     /// </summary>
     internal class WELSAVONotificationPool
     {
-        private static WELSAVONotificationPool? _notificaitonPool;
+        private static WELSAVONotificationPool? _notificationPool;
         private readonly ConcurrentQueue<WELSAVONotificationArgs?> _welsavoNotificationQueue;
         private bool _disposed;
         private int _generation;
@@ -17,7 +17,7 @@ namespace MelmeNix.Notification
         /// <summary>
         /// Lazy creation; concurrent first access may build two instances, but all get the one stored.
         /// </summary>
-        public static WELSAVONotificationPool Instance => LazyInitializer.EnsureInitialized(ref _notificaitonPool);
+        public static WELSAVONotificationPool Instance => LazyInitializer.EnsureInitialized(ref _notificationPool);
         public WELSAVONotificationPool()
         {
             _welsavoNotificationQueue = new ConcurrentQueue<WELSAVONotificationArgs?>();
