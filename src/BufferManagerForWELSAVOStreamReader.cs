@@ -17,10 +17,9 @@ namespace MelmeNix
         {
             get
             {
-                var l = _shared;
                 // Lazily created without a lock, so two threads racing on first access can each
                 // build an instance; the last assignment wins.
-                return l ?? (_shared = new BufferManagerForWELSAVOStreamReader());
+                return _shared ?? (_shared = new BufferManagerForWELSAVOStreamReader());
             }
         }
         private readonly List<BlockBuffer> _bufferList = new List<BlockBuffer>();

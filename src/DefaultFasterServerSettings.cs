@@ -38,8 +38,7 @@ namespace MelmeNix
         static DefaultFasterServerSettings()
         {
 
-            var result = LoadConfig();
-            if (!result)
+            if (!LoadConfig())
             {
                 Instance = new DefaultFasterServerSettings
                 {

@@ -26,8 +26,7 @@ namespace MelmeNix.Helper
             {
                 // CopyDirectory puts the source inside destPath under its own name, so moving
                 // C:\a\x to D:\b gives D:\b\x.
-                bool bl = CopyDirectory(sourcePath, destPath);
-                if (bl)
+                if (CopyDirectory(sourcePath, destPath))
                 {
                     DeleteDirectory(sourcePath);
                 }
@@ -54,8 +53,7 @@ namespace MelmeNix.Helper
             // level, and the source folder itself is removed afterwards.
             try
             {
-                bool bl = CopyDirectoryContent(sourcePath, destPath);
-                if (bl)
+                if (CopyDirectoryContent(sourcePath, destPath))
                 {
                     DeleteDirectory(sourcePath);
                 }

@@ -119,9 +119,7 @@ namespace MelmeNix.Helper
                 i++;
                 length /= 1024;
             }
-            string strResult = $"{length:0.##} {strUnitStrings[i]}";
-
-            return strResult;
+            return $"{length:0.##} {strUnitStrings[i]}";
         }
 
         /// <summary>

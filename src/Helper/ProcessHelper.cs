@@ -142,8 +142,7 @@ namespace MelmeNix.Helper
 
         public static bool IsProcessExistByName(string processName)
         {
-            bool exist = Process.GetProcessesByName(processName).Any(x => x.ProcessName == processName);
-            return exist;
+            return Process.GetProcessesByName(processName).Any(x => x.ProcessName == processName);
         }
 
         #endregion Public Methods

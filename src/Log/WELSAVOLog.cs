@@ -314,8 +314,7 @@ namespace MelmeNix.Log
             string hour = fileName.Substring(8, 2);  // 时
             string minute = fileName.Substring(10, 2);  // 分
             string second = fileName.Substring(12, 2);  // 秒
-            string result = $"{year}-{month}-{day} {hour}:{minute}:{second}";
-            return result;
+            return $"{year}-{month}-{day} {hour}:{minute}:{second}";
         }
 
         /// <summary>
