@@ -38,7 +38,7 @@ namespace MelmeNix
             Name = name;
             ParentFolderName = parentFolderName;
 
-            ImageTransferBaseFolderPath = Path.Combine(welsavoFolderPath, "ImageTransferFolder");
+            ImageTransferBaseFolderPath = Path.Combine(welsavoFolderPath, WELSAVOConsts.ImageTransferFolder);
 
             ParentFolderPath = Path.Combine(ImageTransferBaseFolderPath, ParentFolderName);
             StorageFolderPath = Path.Combine(ParentFolderPath, Name);

@@ -68,7 +68,7 @@ namespace MelmeNix
         {
             var length = 8;
             var blockBuffer = BufferManagerForWELSAVOStreamReader.Shared.Get(length, BufferValueType.Long);
-            _stream.ReadExactly(blockBuffer.Buffer, 0, 8);
+            _stream.ReadExactly(blockBuffer.Buffer, 0, length);
 
             var value = BitConverter.ToInt64(blockBuffer.Buffer, 0);
             blockBuffer.Close();
