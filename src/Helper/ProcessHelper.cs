@@ -44,7 +44,7 @@ namespace MelmeNix.Helper
                 process.Start();
                 processId = process.Id;
 
-                using Process p = IsProcessExist(processId);
+                using Process p = FindProcess(processId);
                 isRunSuccess = p != null;
                 if (!isRunSuccess && errorCount < 5)
                 {
@@ -65,7 +65,7 @@ namespace MelmeNix.Helper
             int count = 10;
             while (count > 0)
             {
-                using Process process = IsProcessExist(processId);
+                using Process process = FindProcess(processId);
                 if (process != null)
                 {
                     count--;
@@ -124,7 +124,7 @@ namespace MelmeNix.Helper
         /// <summary>
         /// Returns null instead of throwing when no process has the id.
         /// </summary>
-        public static Process IsProcessExist(int processId)
+        public static Process FindProcess(int processId)
         {
             try
             {
