@@ -42,7 +42,7 @@ namespace MelmeNix.Consultation
 
         private readonly ConcurrentDictionary<string, FileTransferReader> _remoteVideoFileReaderList;
         private readonly ConcurrentDictionary<string, WELSAVOConsultationVideoFrameData> _remoteImageList;
-        private readonly List<WELSAVOConsultationMemberInfo> _consultaitonMemberList;
+        private readonly List<WELSAVOConsultationMemberInfo> _consultationMemberList;
         private readonly object _lock = new object();
 
         private FileTransferReader _consultationUltrasoundImageFileReader;
@@ -76,7 +76,7 @@ namespace MelmeNix.Consultation
             };
 
             _remoteImageList = new ConcurrentDictionary<string, WELSAVOConsultationVideoFrameData>();
-            _consultaitonMemberList = new List<WELSAVOConsultationMemberInfo>();
+            _consultationMemberList = new List<WELSAVOConsultationMemberInfo>();
             _remoteVideoFileReaderList = new ConcurrentDictionary<string, FileTransferReader>();
 
             MelmeNix.Notification.WELSAVONotificationPool.Instance.NotificationReceived +=OnNotificationReceived;
@@ -191,7 +191,7 @@ namespace MelmeNix.Consultation
                                 // The member list is changed under the lock by the member and join handlers.
                                 lock (_lock)
                                 {
-                                    consultationMemberInfo = _consultaitonMemberList.FirstOrDefault(x => x.Id == remoteImageKey);
+                                    consultationMemberInfo = _consultationMemberList.FirstOrDefault(x => x.Id == remoteImageKey);
                                 }
                                 if (consultationMemberInfo == null)
                                 {
@@ -372,7 +372,7 @@ namespace MelmeNix.Consultation
                         _remoteVideoFileReaderList[key].LogMsgThrow -=OnLogMsgThrow;
                     }
                     _remoteVideoFileReaderList.Clear();
-                    _consultaitonMemberList.Clear();
+                    _consultationMemberList.Clear();
                     _remoteImageList.Clear();
                 }
                 // Shared stream buffers are cleared only on hang-up; the disconnect handler and
@@ -841,17 +841,17 @@ namespace MelmeNix.Consultation
         {
             lock (_lock)
             {
-                _consultaitonMemberList.Clear();
+                _consultationMemberList.Clear();
                 if (welsavoConsultation?.ConsultationMemberInfos != null)
                 {
                     foreach (var memberInfo in welsavoConsultation.ConsultationMemberInfos)
                     {
-                        _consultaitonMemberList.Add((WELSAVOConsultationMemberInfo)memberInfo.Clone());
+                        _consultationMemberList.Add((WELSAVOConsultationMemberInfo)memberInfo.Clone());
                     }
 
                 }
 
-                foreach (var member in _consultaitonMemberList)
+                foreach (var member in _consultationMemberList)
                 {
                     if (member.Id == _userId)
                     {
@@ -878,7 +878,7 @@ namespace MelmeNix.Consultation
                     _remoteVideoFileReaderList[key].LogMsgThrow -=OnLogMsgThrow;
                 }
                 _remoteVideoFileReaderList.Clear();
-                _consultaitonMemberList.Clear();
+                _consultationMemberList.Clear();
                 _remoteImageList.Clear();
             }
 
@@ -889,17 +889,17 @@ namespace MelmeNix.Consultation
         {
             lock (_lock)
             {
-                _consultaitonMemberList.Clear();
+                _consultationMemberList.Clear();
                 if (consultationInfo?.ConsultationMemberInfos != null)
                 {
                     foreach (var memberInfo in consultationInfo.ConsultationMemberInfos)
                     {
-                        _consultaitonMemberList.Add((WELSAVOConsultationMemberInfo)memberInfo.Clone());
+                        _consultationMemberList.Add((WELSAVOConsultationMemberInfo)memberInfo.Clone());
                     }
 
                 }
 
-                foreach (var member in _consultaitonMemberList)
+                foreach (var member in _consultationMemberList)
                 {
                     if (member.Id == _userId)
                     {
@@ -935,7 +935,7 @@ namespace MelmeNix.Consultation
                             //新增联合会诊成员
                             var newMember = (WELSAVOConsultationMemberInfo)member.Clone();
 
-                            _consultaitonMemberList.Add(newMember);
+                            _consultationMemberList.Add(newMember);
 
                             //判断 远程视频鸟是否接收到，如果接收到了，需要更新远程图像的对应会诊成员的信息，如果没接收到远程视频鸟 等到了远程视频鸟 会自动匹配
                             //这是一个强连接，是连接加入会诊后才可以手动更新的信息，随着远程视频到来而连接
@@ -949,13 +949,13 @@ namespace MelmeNix.Consultation
                         }
                         else if (member.OperationType == WELSAVOClientMessageOperationType.Update)
                         {
-                            var oldMember = _consultaitonMemberList.FirstOrDefault(x => x.Id == member.Id);
+                            var oldMember = _consultationMemberList.FirstOrDefault(x => x.Id == member.Id);
                             if (oldMember != null)
                             {
-                                _consultaitonMemberList.Remove(oldMember);
+                                _consultationMemberList.Remove(oldMember);
                             }
                             var newMember = (WELSAVOConsultationMemberInfo)member.Clone();
-                            _consultaitonMemberList.Add(newMember);
+                            _consultationMemberList.Add(newMember);
 
                             //判断 远程视频鸟是否接收到，如果接收到了，需要更新远程图像的对应会诊成员的信息，如果没接收到远程视频鸟 等到了远程视频鸟 会自动匹配
                             //这是一个强连接，是连接加入会诊后才可以手动更新的信息，随着远程视频到来而连接
@@ -967,10 +967,10 @@ namespace MelmeNix.Consultation
                         }
                         else if (member.OperationType == WELSAVOClientMessageOperationType.Delete)
                         {
-                            var deleteMember = _consultaitonMemberList.FirstOrDefault(x => x.Id == member.Id);
+                            var deleteMember = _consultationMemberList.FirstOrDefault(x => x.Id == member.Id);
                             if (deleteMember != null)
                             {
-                                _consultaitonMemberList.Remove(deleteMember);
+                                _consultationMemberList.Remove(deleteMember);
                             }
                             var key = _remoteImageList.FirstOrDefault(x => x.Key == member.Id).Key;
                             if (!string.IsNullOrEmpty(key))
@@ -1108,7 +1108,7 @@ namespace MelmeNix.Consultation
                     // arrived; OnDataReceived fills it in later.
                     _remoteImageList.TryAdd(imageSize.UserId, new WELSAVOConsultationVideoFrameData
                     {
-                        ConsultationMemberInfo = _consultaitonMemberList.FirstOrDefault(x => x.Id == imageSize.UserId),
+                        ConsultationMemberInfo = _consultationMemberList.FirstOrDefault(x => x.Id == imageSize.UserId),
                         VideoFrameData = new WELSAVOVideoFrameData(imageSize.Width, imageSize.Height, null)
                     });
                 }
@@ -1265,7 +1265,7 @@ namespace MelmeNix.Consultation
                         _remoteVideoFileReaderList[key].Dispose();
                     }
                     _remoteVideoFileReaderList.Clear();
-                    _consultaitonMemberList.Clear();
+                    _consultationMemberList.Clear();
                     _remoteImageList.Clear();
                 }
 

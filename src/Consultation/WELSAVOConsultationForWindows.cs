@@ -26,7 +26,7 @@ namespace MelmeNix.Consultation
         /// join and edited by member-change notifications. Most writers hold _lock, and it is used
         /// to attach member info to remote frames.
         /// </summary>
-        private readonly List<WELSAVOConsultationMemberInfo> _consultaitonMemberList;
+        private readonly List<WELSAVOConsultationMemberInfo> _consultationMemberList;
 
         private readonly IConsultationService _consultationService;
 
@@ -125,7 +125,7 @@ namespace MelmeNix.Consultation
             _localImage.ConsultationMemberInfo = new WELSAVOConsultationMemberInfo();
             _remoteImageList = new ConcurrentDictionary<string, WELSAVOConsultationVideoFrameData>();
 
-            _consultaitonMemberList = new List<WELSAVOConsultationMemberInfo>();
+            _consultationMemberList = new List<WELSAVOConsultationMemberInfo>();
             _remoteVideoPipeServerList = new ConcurrentDictionary<string, PipeServer>();
 
             // Subscribed before the pipes start, so size and user-id notifications can be applied
@@ -280,7 +280,7 @@ namespace MelmeNix.Consultation
                     // HandleWELSAVOConsultationAddRemoteVideoPipe skips any user id still present in
                     // either one.
                     _remoteVideoPipeServerList.Clear();
-                    _consultaitonMemberList.Clear();
+                    _consultationMemberList.Clear();
                     _remoteImageList.Clear();
                 }
 
@@ -884,7 +884,7 @@ namespace MelmeNix.Consultation
                 WELSAVOConsultationMemberInfo consultationMemberInfo;
                 lock (_lock)
                 {
-                    consultationMemberInfo = _consultaitonMemberList.FirstOrDefault(x => x.Id == remoteImage.UserId);
+                    consultationMemberInfo = _consultationMemberList.FirstOrDefault(x => x.Id == remoteImage.UserId);
                 }
                 _remoteImageList.TryAdd(remoteImage.UserId, new WELSAVOConsultationVideoFrameData()
                 {
@@ -912,16 +912,16 @@ namespace MelmeNix.Consultation
         {
             lock (_lock)
             {
-                _consultaitonMemberList.Clear();
+                _consultationMemberList.Clear();
                 if (welsavoConsultation?.ConsultationMemberInfos != null)
                 {
                     foreach (var member in welsavoConsultation.ConsultationMemberInfos)
                     {
-                        _consultaitonMemberList.Add((WELSAVOConsultationMemberInfo)member.Clone());
+                        _consultationMemberList.Add((WELSAVOConsultationMemberInfo)member.Clone());
                     }
                 }
                 //更新本地的会诊信息
-                foreach (var member in _consultaitonMemberList)
+                foreach (var member in _consultationMemberList)
                 {
                     // If no member matches _userId, _localImage keeps its previous member info,
                     // and local frames stay blocked until an id matches.
@@ -952,7 +952,7 @@ namespace MelmeNix.Consultation
 
                 //消除监听，以及清空缓存
                 _remoteVideoPipeServerList.Clear();
-                _consultaitonMemberList.Clear();
+                _consultationMemberList.Clear();
                 _remoteImageList.Clear();
             }
             ConsultationDisconnected?.Invoke(this, welsavoConsultationDisconnectedType);
@@ -966,16 +966,16 @@ namespace MelmeNix.Consultation
         {
             lock (_lock)
             {
-                _consultaitonMemberList.Clear();
+                _consultationMemberList.Clear();
                 if (consultationInfo?.ConsultationMemberInfos != null)
                 {
                     foreach (var member in consultationInfo.ConsultationMemberInfos)
                     {
-                        _consultaitonMemberList.Add((WELSAVOConsultationMemberInfo)member.Clone());
+                        _consultationMemberList.Add((WELSAVOConsultationMemberInfo)member.Clone());
                     }
                 }
                 //更新本地的会诊信息
-                foreach (var member in _consultaitonMemberList)
+                foreach (var member in _consultationMemberList)
                 {
                     if (member.Id == _userId)
                     {
@@ -1008,7 +1008,7 @@ namespace MelmeNix.Consultation
                             var copyConsultationMemberInfo = (WELSAVOConsultationMemberInfo)member.Clone();
                             // Add does not check for an existing entry with the same id, so a
                             // repeated Add leaves two entries for one user.
-                            _consultaitonMemberList.Add(copyConsultationMemberInfo);
+                            _consultationMemberList.Add(copyConsultationMemberInfo);
 
                             var remoteVideoKey = _remoteImageList.FirstOrDefault(x => x.Key == member.Id).Key;
                             if (!string.IsNullOrEmpty(remoteVideoKey))
@@ -1021,14 +1021,14 @@ namespace MelmeNix.Consultation
                             // Update is done as a remove followed by an add. The member therefore
                             // moves to the end of the list, and an Update for an unknown id acts
                             // as an Add.
-                            var oldConsultationMemberInfo = _consultaitonMemberList.FirstOrDefault(x => x.Id == member.Id);
+                            var oldConsultationMemberInfo = _consultationMemberList.FirstOrDefault(x => x.Id == member.Id);
                             if (oldConsultationMemberInfo != null)
                             {
-                                _consultaitonMemberList.Remove(oldConsultationMemberInfo);
+                                _consultationMemberList.Remove(oldConsultationMemberInfo);
                             }
 
                             var copyConsultationMemberInfo = (WELSAVOConsultationMemberInfo)member.Clone();
-                            _consultaitonMemberList.Add(copyConsultationMemberInfo);
+                            _consultationMemberList.Add(copyConsultationMemberInfo);
 
                             var remoteVideoKey = _remoteImageList.FirstOrDefault(x => x.Key == member.Id).Key;
                             if (!string.IsNullOrEmpty(remoteVideoKey))
@@ -1038,10 +1038,10 @@ namespace MelmeNix.Consultation
                         }
                         else if (member.OperationType == WELSAVOClientMessageOperationType.Delete)
                         {
-                            var oldConsultationMemberInfo = _consultaitonMemberList.FirstOrDefault(x => x.Id == member.Id);
+                            var oldConsultationMemberInfo = _consultationMemberList.FirstOrDefault(x => x.Id == member.Id);
                             if (oldConsultationMemberInfo != null)
                             {
-                                _consultaitonMemberList.Remove(oldConsultationMemberInfo);
+                                _consultationMemberList.Remove(oldConsultationMemberInfo);
                             }
 
                             var remoteVideoKey = _remoteImageList.FirstOrDefault(x => x.Key == member.Id).Key;
@@ -1292,7 +1292,7 @@ namespace MelmeNix.Consultation
                         _remoteVideoPipeServerList[IPS].LogMsgThrow -= OnLogMsgThrow;
                     }
                     _remoteVideoPipeServerList.Clear();
-                    _consultaitonMemberList.Clear();
+                    _consultationMemberList.Clear();
                     _remoteImageList.Clear();
                 }
 
@@ -1341,7 +1341,7 @@ namespace MelmeNix.Consultation
                         // The member list is changed under the lock by the member and join handlers.
                         lock (_lock)
                         {
-                            consultationMemberInfo = _consultaitonMemberList.FirstOrDefault(x => x.Id == remoteImageKey);
+                            consultationMemberInfo = _consultationMemberList.FirstOrDefault(x => x.Id == remoteImageKey);
                         }
                         if (consultationMemberInfo != null)
                         {
