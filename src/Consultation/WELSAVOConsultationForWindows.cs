@@ -270,11 +270,11 @@ namespace MelmeNix.Consultation
                     // DataReceived is detached before Dispose, so no frame reaches a handler while
                     // its pipe is closing. LogMsgThrow is detached after Dispose, so log messages
                     // raised during Dispose still reach the log.
-                    foreach (var IPS in _remoteVideoPipeServerList.Keys)
+                    foreach (var userId in _remoteVideoPipeServerList.Keys)
                     {
-                        _remoteVideoPipeServerList[IPS].DataReceived -= OnRemoteVideoDataReceived;
-                        _remoteVideoPipeServerList[IPS].Dispose();
-                        _remoteVideoPipeServerList[IPS].LogMsgThrow -= OnLogMsgThrow;
+                        _remoteVideoPipeServerList[userId].DataReceived -= OnRemoteVideoDataReceived;
+                        _remoteVideoPipeServerList[userId].Dispose();
+                        _remoteVideoPipeServerList[userId].LogMsgThrow -= OnLogMsgThrow;
                     }
                     // Clearing both dictionaries lets the next consultation create fresh pipes.
                     // HandleWELSAVOConsultationAddRemoteVideoPipe skips any user id still present in
@@ -943,11 +943,11 @@ namespace MelmeNix.Consultation
             {
                 // Teardown uses the same order as HangupConsultation: detach DataReceived,
                 // dispose, then detach LogMsgThrow.
-                foreach (var IPS in _remoteVideoPipeServerList.Keys)
+                foreach (var userId in _remoteVideoPipeServerList.Keys)
                 {
-                    _remoteVideoPipeServerList[IPS].DataReceived -= OnRemoteVideoDataReceived;
-                    _remoteVideoPipeServerList[IPS].Dispose();
-                    _remoteVideoPipeServerList[IPS].LogMsgThrow -= OnLogMsgThrow;
+                    _remoteVideoPipeServerList[userId].DataReceived -= OnRemoteVideoDataReceived;
+                    _remoteVideoPipeServerList[userId].Dispose();
+                    _remoteVideoPipeServerList[userId].LogMsgThrow -= OnLogMsgThrow;
                 }
 
                 //消除监听，以及清空缓存
@@ -1285,11 +1285,11 @@ namespace MelmeNix.Consultation
 
                 lock (_lock)
                 {
-                    foreach (var IPS in _remoteVideoPipeServerList.Keys)
+                    foreach (var userId in _remoteVideoPipeServerList.Keys)
                     {
-                        _remoteVideoPipeServerList[IPS].DataReceived -= OnRemoteVideoDataReceived;
-                        _remoteVideoPipeServerList[IPS].Dispose();
-                        _remoteVideoPipeServerList[IPS].LogMsgThrow -= OnLogMsgThrow;
+                        _remoteVideoPipeServerList[userId].DataReceived -= OnRemoteVideoDataReceived;
+                        _remoteVideoPipeServerList[userId].Dispose();
+                        _remoteVideoPipeServerList[userId].LogMsgThrow -= OnLogMsgThrow;
                     }
                     _remoteVideoPipeServerList.Clear();
                     _consultationMemberList.Clear();
