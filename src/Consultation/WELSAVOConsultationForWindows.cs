@@ -540,8 +540,7 @@ namespace MelmeNix.Consultation
                 {
                     case WELSAVONotificationType.WELSAVOConsultationRequestArrived:
                         {
-                            var obj = e.Params;
-                            var welsavoConsultation = obj as WELSAVOConsultationInfo;
+                            var welsavoConsultation = e.Params as WELSAVOConsultationInfo;
                             // Payloads of the wrong type or null are silently ignored, here and in
                             // every case below.
                             if (welsavoConsultation != null)
@@ -565,8 +564,7 @@ namespace MelmeNix.Consultation
 
                     case WELSAVONotificationType.WELSAVOConsultationDisconnected:
                         {
-                            var obj = e.Params;
-                            if (obj is WELSAVOConsultationDisconnectedType welsavoConsultationDisconnectedType)
+                            if (e.Params is WELSAVOConsultationDisconnectedType welsavoConsultationDisconnectedType)
                             {
                                 Task.Run(() =>
                                 {
@@ -585,8 +583,7 @@ namespace MelmeNix.Consultation
 
                     case WELSAVONotificationType.WELSAVOConsultationJoinConsultationNotifyArrived:
                         {
-                            var obj = e.Params;
-                            var consultationInfo = obj as WELSAVOConsultationInfo;
+                            var consultationInfo = e.Params as WELSAVOConsultationInfo;
                             if (consultationInfo != null)
                             {
                                 Task.Run(() =>
@@ -606,8 +603,7 @@ namespace MelmeNix.Consultation
 
                     case WELSAVONotificationType.WELSAVOConsultationRejectConsultationNotifyArrived:
                         {
-                            var obj = e.Params;
-                            var welsavoConsultationSubscriberInfo = obj as WELSAVOConsultationSubscriberInfo;
+                            var welsavoConsultationSubscriberInfo = e.Params as WELSAVOConsultationSubscriberInfo;
                             if (welsavoConsultationSubscriberInfo != null)
                             {
                                 Task.Run(() =>
@@ -627,8 +623,7 @@ namespace MelmeNix.Consultation
 
                     case WELSAVONotificationType.WELSAVOConsultationMemberChangedNotificationArrived:
                         {
-                            var obj = e.Params;
-                            var welsavoConsultationMemberNotification = obj as WELSAVOConsultationMemberNotification;
+                            var welsavoConsultationMemberNotification = e.Params as WELSAVOConsultationMemberNotification;
                             if (welsavoConsultationMemberNotification != null)
                             {
                                 Task.Run(() =>
@@ -648,8 +643,7 @@ namespace MelmeNix.Consultation
 
                     case WELSAVONotificationType.WELSAVOConsultationChangeLiveConsultationEvent:
                         {
-                            var obj = e.Params;
-                            if (obj is WELSAVOChangeLiveConsultationResult welsavoChangeLiveConsultationResult)
+                            if (e.Params is WELSAVOChangeLiveConsultationResult welsavoChangeLiveConsultationResult)
                             {
                                 Task.Run(() =>
                                 {
@@ -669,8 +663,7 @@ namespace MelmeNix.Consultation
 
                     case WELSAVONotificationType.WELSAVOConsultationEmergencyConsultationArrived:
                         {
-                            var obj = e.Params;
-                            var welsavoDoctorInfo = obj as WELSAVODoctorInfo;
+                            var welsavoDoctorInfo = e.Params as WELSAVODoctorInfo;
                             if (welsavoDoctorInfo != null)
                             {
                                 Task.Run(() =>
