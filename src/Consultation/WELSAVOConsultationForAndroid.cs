@@ -811,10 +811,10 @@ namespace MelmeNix.Consultation
                         break;
                     case MelmeNix.Notification.WELSAVONotificationType.WELSAVOConsultationSoftKeyBoardEvent:
                         {
-                            var per = e.Params as WELSAVOControlPositionInfo;
-                            if (per != null)
+                            var positionInfo = e.Params as WELSAVOControlPositionInfo;
+                            if (positionInfo != null)
                             {
-                                IsShowSoftKeyBoardEvent?.Invoke(this, per);
+                                IsShowSoftKeyBoardEvent?.Invoke(this, positionInfo);
                             }
                         }
                         break;

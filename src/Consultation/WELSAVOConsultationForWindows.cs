@@ -811,11 +811,11 @@ namespace MelmeNix.Consultation
 
                     case WELSAVONotificationType.WELSAVOConsultationStartWebConsultation:
                         {
-                            var Url = e.Params.ToString();
+                            var url = e.Params.ToString();
                             // An empty URL is dropped and raises no event.
                             if (!string.IsNullOrEmpty(e.Params.ToString()))
                             {
-                                this.StartWebConsultationEvent?.Invoke(this, Url);
+                                this.StartWebConsultationEvent?.Invoke(this, url);
                             }
                         }
                         break;
