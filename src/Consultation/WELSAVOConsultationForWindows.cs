@@ -870,30 +870,30 @@ namespace MelmeNix.Consultation
         /// The member info may still be null here if the member list does not yet hold this user.
         /// OnRemoteVideoDataReceived fills it in later.
         /// </summary>
-        private void HandleWELSAVOConsultationRemoteImageSizeChanged(WELSAVORemoteImageSize remoteImage)
+        private void HandleWELSAVOConsultationRemoteImageSizeChanged(WELSAVORemoteImageSize remoteImageSize)
         {
-            if (!_remoteImageList.ContainsKey(remoteImage.UserId))
+            if (!_remoteImageList.ContainsKey(remoteImageSize.UserId))
             {
                 WELSAVOConsultationMemberInfo consultationMemberInfo;
                 lock (_lock)
                 {
-                    consultationMemberInfo = _consultationMemberList.FirstOrDefault(x => x.Id == remoteImage.UserId);
+                    consultationMemberInfo = _consultationMemberList.FirstOrDefault(x => x.Id == remoteImageSize.UserId);
                 }
-                _remoteImageList.TryAdd(remoteImage.UserId, new WELSAVOConsultationVideoFrameData()
+                _remoteImageList.TryAdd(remoteImageSize.UserId, new WELSAVOConsultationVideoFrameData()
                 {
                     ConsultationMemberInfo = consultationMemberInfo,
-                    VideoFrameData = new WELSAVOVideoFrameData(remoteImage.Width, remoteImage.Height, null),
+                    VideoFrameData = new WELSAVOVideoFrameData(remoteImageSize.Width, remoteImageSize.Height, null),
                 });
             }
 
             // Width and Height are changed in place on the shared holder. Frames already in flight
             // at the old size fail the length check and are dropped.
-            var videoFrameData = _remoteImageList[remoteImage.UserId].VideoFrameData;
-            if (videoFrameData.Width != remoteImage.Width
-                || videoFrameData.Height != remoteImage.Height)
+            var videoFrameData = _remoteImageList[remoteImageSize.UserId].VideoFrameData;
+            if (videoFrameData.Width != remoteImageSize.Width
+                || videoFrameData.Height != remoteImageSize.Height)
             {
-                videoFrameData.Width = remoteImage.Width;
-                videoFrameData.Height = remoteImage.Height;
+                videoFrameData.Width = remoteImageSize.Width;
+                videoFrameData.Height = remoteImageSize.Height;
             }
         }
 
