@@ -127,9 +127,9 @@ namespace MelmeNix.Teaching
             CaptureDataChanged?.Invoke(this, welsavoCaptureDataChangedArgs);
         }
 
-        private void HandleWELSAVOTeachingStudentAccountStateChanged(int paramterValue)
+        private void HandleWELSAVOTeachingStudentAccountStateChanged(int stateValue)
         {
-            WELSAVOStudentAccountState welsavoStudentAccountState = (WELSAVOStudentAccountState)paramterValue;
+            WELSAVOStudentAccountState welsavoStudentAccountState = (WELSAVOStudentAccountState)stateValue;
             _currentStudentAccountState = welsavoStudentAccountState;
 
             StudentAccountStateChanged?.Invoke(this, welsavoStudentAccountState);
