@@ -152,7 +152,7 @@ namespace MelmeNix.Consultation
         /// Changes the current live consultation on behalf of Flutter.
         /// </summary>
         [WELSAVOAttribute("ForFlutter")]
-        WELSAVOResultInfoDTO ChangeLiveConsultationFromFlutter(WELSAVOChangeLiveConsultationDTO welsavoAcceptLiveConsultationRequestDTO);
+        WELSAVOResultInfoDTO ChangeLiveConsultationFromFlutter(WELSAVOChangeLiveConsultationDTO welsavoChangeLiveConsultationDTO);
         /// <summary>
         /// Switches to the local patient on behalf of Flutter.
         /// </summary>

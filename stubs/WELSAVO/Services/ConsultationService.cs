@@ -681,11 +681,11 @@ namespace WELSAVOStandIn.Services
         }
 
         /// <summary>The user moves to another live room; its patient is the one paired with that consultation (822).</summary>
-        public WELSAVOResultInfoDTO ChangeLiveConsultationFromFlutter(WELSAVOChangeLiveConsultationDTO welsavoAcceptLiveConsultationRequestDTO)
+        public WELSAVOResultInfoDTO ChangeLiveConsultationFromFlutter(WELSAVOChangeLiveConsultationDTO welsavoChangeLiveConsultationDTO)
         {
             lock (_locker)
             {
-                var code = welsavoAcceptLiveConsultationRequestDTO?.ConsultationCode;
+                var code = welsavoChangeLiveConsultationDTO?.ConsultationCode;
                 if (!IsLive || string.IsNullOrEmpty(code))
                 {
                     return Result(false, "no live consultation");
