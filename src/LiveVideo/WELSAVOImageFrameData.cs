@@ -56,7 +56,7 @@ namespace MelmeNix.LiveVideo
             {
                 // Copies Size bytes into a new buffer, so the clone has its own memory and its own
                 // lifetime.
-                Buffer.MemoryCopy(((IntPtr)Data).ToPointer(), ((IntPtr)imageFrameData.Data).ToPointer(), Size, Size);
+                Buffer.MemoryCopy(Data.ToPointer(), imageFrameData.Data.ToPointer(), Size, Size);
             }
             return imageFrameData;
         }
