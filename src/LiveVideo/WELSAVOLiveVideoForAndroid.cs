@@ -150,15 +150,15 @@ namespace MelmeNix.LiveVideo
             switch (e.NotificationType)
             {
                 case WELSAVONotificationType.WELSAVOLiveVideoLiveNotification:
-                    if (e.Params is WELSAVOLiveNotificationArgs)
+                    if (e.Params is WELSAVOLiveNotificationArgs welsavoLiveNotificationArgs)
                     {
-                        HandleWELSAVOLiveVideoLiveNotification((WELSAVOLiveNotificationArgs)e.Params);
+                        HandleWELSAVOLiveVideoLiveNotification(welsavoLiveNotificationArgs);
                     }
                     break;
                 case WELSAVONotificationType.WELSAVOLiveVideoCameraImageSizeChange:
-                    if (e.Params is WELSAVOImageSize)
+                    if (e.Params is WELSAVOImageSize imageSize)
                     {
-                        HandleWELSAVOLiveVideoCameraImageSizeChange((WELSAVOImageSize)e.Params);
+                        HandleWELSAVOLiveVideoCameraImageSizeChange(imageSize);
                     }
                     break;
             }
