@@ -62,7 +62,7 @@ namespace MelmeNix.Vid
 
                 // The service returns -1 on failure and otherwise the new image count, e.g. the
                 // third add returns 3.
-                var succ = -1;
+                var newImageCount = -1;
                 // Serialises add, get, close and ToBytes on this instance so the count and native
                 // state stay in step.
                 lock (_addGetLocker)
@@ -74,16 +74,16 @@ namespace MelmeNix.Vid
                             throw new Exception("WELSAVOVid is Null");
                         }
 
-                        // Any other platform value leaves succ at -1, so the call returns false.
+                        // Any other platform value leaves newImageCount at -1, so the call returns false.
                         switch (WELSAVO.Platform)
                         {
                             case WELSAVOPlatform.Windows:
                                 var winWELSAVOVid = WELSAVO.GetWELSAVOProxy().GetWELSAVOVid() as WELSAVOVidForWindows;
-                                succ = winWELSAVOVid.AddImageToWELSAVOAlsarenCameraExtendedData(Id, welsavoAlsarenImage);
+                                newImageCount = winWELSAVOVid.AddImageToWELSAVOAlsarenCameraExtendedData(Id, welsavoAlsarenImage);
                                 break;
                             case WELSAVOPlatform.Android:
                                 var androidWELSAVOVid = WELSAVO.GetWELSAVOProxy().GetWELSAVOVid() as WELSAVOVidForAndroid;
-                                succ = androidWELSAVOVid.AddImageToWELSAVOAlsarenCameraExtendedData(Id, welsavoAlsarenImage);
+                                newImageCount = androidWELSAVOVid.AddImageToWELSAVOAlsarenCameraExtendedData(Id, welsavoAlsarenImage);
                                 break;
                         }
 
@@ -91,12 +91,12 @@ namespace MelmeNix.Vid
                     }
                     else
                     {
-                        succ = _vidService.AddImageToVCE_2(Id, welsavoAlsarenImage);
+                        newImageCount = _vidService.AddImageToVCE_2(Id, welsavoAlsarenImage);
                     }
 
-                    if (succ != -1)
+                    if (newImageCount != -1)
                     {
-                        ImageCount = succ;
+                        ImageCount = newImageCount;
                         return true;
                     }
 

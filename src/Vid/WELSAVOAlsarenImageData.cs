@@ -116,20 +116,20 @@ namespace MelmeNix.Vid
                         throw new Exception("WELSAVOVid is Null");
                     }
 
-                    var succProb = false;
+                    var succeeded = false;
                     switch (WELSAVO.Platform)
                     {
                         case WELSAVOPlatform.Windows:
                             var winWELSAVOVid = WELSAVO.GetWELSAVOProxy().GetWELSAVOVid() as WELSAVOVidForWindows;
-                            succProb = winWELSAVOVid.SetExtendedData(Id, extendedData);
+                            succeeded = winWELSAVOVid.SetExtendedData(Id, extendedData);
                             break;
                         case WELSAVOPlatform.Android:
                             var androidWELSAVOVid = WELSAVO.GetWELSAVOProxy().GetWELSAVOVid() as WELSAVOVidForAndroid;
-                            succProb = androidWELSAVOVid.SetExtendedData(Id, extendedData);
+                            succeeded = androidWELSAVOVid.SetExtendedData(Id, extendedData);
                             break;
                     }
 
-                    if (succProb)
+                    if (succeeded)
                     {
                         ExtendedData = extendedData;
                         return true;
@@ -172,7 +172,7 @@ namespace MelmeNix.Vid
 
                 // The service returns -1 on failure and otherwise the new image count, which
                 // becomes ImageCount.
-                var succ = -1;
+                var newImageCount = -1;
                 lock (_addGetLocker)
                 {
                     if (_vidService == null)
@@ -186,22 +186,22 @@ namespace MelmeNix.Vid
                         {
                             case WELSAVOPlatform.Windows:
                                 var winWELSAVOVid = WELSAVO.GetWELSAVOProxy().GetWELSAVOVid() as WELSAVOVidForWindows;
-                                succ = winWELSAVOVid.AddImageToWELSAVOAlsarenImageData(Id, welsavoAlsarenImage);
+                                newImageCount = winWELSAVOVid.AddImageToWELSAVOAlsarenImageData(Id, welsavoAlsarenImage);
                                 break;
                             case WELSAVOPlatform.Android:
                                 var androidWELSAVOVid = WELSAVO.GetWELSAVOProxy().GetWELSAVOVid() as WELSAVOVidForAndroid;
-                                succ = androidWELSAVOVid.AddImageToWELSAVOAlsarenImageData(Id, welsavoAlsarenImage);
+                                newImageCount = androidWELSAVOVid.AddImageToWELSAVOAlsarenImageData(Id, welsavoAlsarenImage);
                                 break;
                         }
                     }
                     else
                     {
-                        succ = _vidService.AddImageToVID_2(Id, welsavoAlsarenImage);
+                        newImageCount = _vidService.AddImageToVID_2(Id, welsavoAlsarenImage);
                     }
 
-                    if (succ != -1)
+                    if (newImageCount != -1)
                     {
-                        ImageCount = succ;
+                        ImageCount = newImageCount;
                         return true;
                     }
 

@@ -147,8 +147,8 @@ namespace MelmeNix.Vid {
                     new WELSAVOAlsarenImage(welsavoAlsarenImage.Index, welsavoAlsarenImage.Width, welsavoAlsarenImage.Height, resultImageData);
                 // The visuals are the same instances, not copies, so changing one affects both
                 // images.
-                foreach (WELSAVOAlsarenVisual tmp in welsavoAlsarenImage.Visuals) {
-                    compressWELSAVOAlsarenImage.Visuals.Add(tmp);
+                foreach (WELSAVOAlsarenVisual visual in welsavoAlsarenImage.Visuals) {
+                    compressWELSAVOAlsarenImage.Visuals.Add(visual);
                 }
 
                 return compressWELSAVOAlsarenImage;

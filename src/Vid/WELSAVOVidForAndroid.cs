@@ -686,14 +686,14 @@ namespace MelmeNix.Vid
                 // Unlike the image conversion, null results are kept in the list here.
                 welsavoVisuals.Add(welsavoVisual);
             }
-            foreach (var welsavo2DVisual in transAlsarenCarotid3DPhysicalData.V2DVisuals)
+            foreach (var transAlsaren2DVisual in transAlsarenCarotid3DPhysicalData.V2DVisuals)
             {
-                var welsavoVisual = ConvertTransAlsarenVisualToWELSAVOAlsarenVisual(welsavo2DVisual);
+                var welsavoVisual = ConvertTransAlsarenVisualToWELSAVOAlsarenVisual(transAlsaren2DVisual);
                 welsavoVisuals.Add(welsavoVisual);
             }
-            foreach (var welsavo3DVisual in transAlsarenCarotid3DPhysicalData.V3DVisuals)
+            foreach (var transAlsaren3DVisual in transAlsarenCarotid3DPhysicalData.V3DVisuals)
             {
-                var welsavoVisual = ConvertTransAlsarenVisualToWELSAVOAlsarenVisual(welsavo3DVisual);
+                var welsavoVisual = ConvertTransAlsarenVisualToWELSAVOAlsarenVisual(transAlsaren3DVisual);
                 welsavoVisuals.Add(welsavoVisual);
             }
 
@@ -716,19 +716,19 @@ namespace MelmeNix.Vid
             var carotidType = welsavoAlsarenCarotid3DPhysicalData.CarotidType;
             var welsavoAlsarenProbe = welsavoAlsarenCarotid3DPhysicalData.AlsarenProbe;
             
-            var welsavoVisuals = new List<TransAlsarenVisual>();
-            var welsavo2DVisuals = new List<TransAlsaren2DVisual>();
-            var welsavo3DVisuals = new List<TransAlsaren3DVisual>();
+            var transVisuals = new List<TransAlsarenVisual>();
+            var trans2DVisuals = new List<TransAlsaren2DVisual>();
+            var trans3DVisuals = new List<TransAlsaren3DVisual>();
 
             foreach (var welsavoAlsarenVisual in welsavoAlsarenCarotid3DPhysicalData.AlsarenVisuals)
             {
                 var transVisual = ConvertWELSAVOVisualToTransAlsarenVisual(welsavoAlsarenVisual);
-                if (transVisual is TransAlsaren2DVisual v2D) welsavo2DVisuals.Add(v2D);
-                else if (transVisual is TransAlsaren3DVisual v3D) welsavo3DVisuals.Add(v3D);
-                else if (transVisual != null) welsavoVisuals.Add(transVisual);
+                if (transVisual is TransAlsaren2DVisual v2D) trans2DVisuals.Add(v2D);
+                else if (transVisual is TransAlsaren3DVisual v3D) trans3DVisuals.Add(v3D);
+                else if (transVisual != null) transVisuals.Add(transVisual);
             }
 
-            return new TransAlsarenCarotid3DPhysicalData(carotidType, welsavoAlsarenProbe, welsavoVisuals, welsavo2DVisuals, welsavo3DVisuals);
+            return new TransAlsarenCarotid3DPhysicalData(carotidType, welsavoAlsarenProbe, transVisuals, trans2DVisuals, trans3DVisuals);
         }
 
         internal void Dispose()

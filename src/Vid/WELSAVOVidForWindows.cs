@@ -194,25 +194,25 @@ namespace MelmeNix.Vid
             {
                 // The bytes go through the RPC call itself here, not through a pipe. The pipes
                 // created afterwards are for later frame transfers.
-                WELSAVOAlsarenCameraExtendedData welsavoAlsarenImageData = _vidService.ConvertBytesToWELSAVOAlsarenCameraExtendedData(filePath, bytes);
-                if (welsavoAlsarenImageData != null && !string.IsNullOrEmpty(welsavoAlsarenImageData.Id))
+                WELSAVOAlsarenCameraExtendedData welsavoAlsarenCameraExtendedData = _vidService.ConvertBytesToWELSAVOAlsarenCameraExtendedData(filePath, bytes);
+                if (welsavoAlsarenCameraExtendedData != null && !string.IsNullOrEmpty(welsavoAlsarenCameraExtendedData.Id))
                 {
-                    if (!_pipeClientList.ContainsKey(welsavoAlsarenImageData.Id))
+                    if (!_pipeClientList.ContainsKey(welsavoAlsarenCameraExtendedData.Id))
                     {
-                        CreateNewPipeClient(welsavoAlsarenImageData.Id);
+                        CreateNewPipeClient(welsavoAlsarenCameraExtendedData.Id);
                     }
-                    if (!_pipeServerList.ContainsKey(welsavoAlsarenImageData.Id))
+                    if (!_pipeServerList.ContainsKey(welsavoAlsarenCameraExtendedData.Id))
                     {
-                        CreateNewPipeServer(welsavoAlsarenImageData.Id);
+                        CreateNewPipeServer(welsavoAlsarenCameraExtendedData.Id);
                     }
-                    if (!_pipeServerReceiveCache.ContainsKey(welsavoAlsarenImageData.Id))
+                    if (!_pipeServerReceiveCache.ContainsKey(welsavoAlsarenCameraExtendedData.Id))
                     {
-                        if (!_pipeServerReceiveCache.TryAdd(welsavoAlsarenImageData.Id, new ConcurrentStack<byte[]>()))
+                        if (!_pipeServerReceiveCache.TryAdd(welsavoAlsarenCameraExtendedData.Id, new ConcurrentStack<byte[]>()))
                         {
-                            throw new Exception("Try Add PipeServerReceiveCache " + welsavoAlsarenImageData.Id + " Error");
+                            throw new Exception("Try Add PipeServerReceiveCache " + welsavoAlsarenCameraExtendedData.Id + " Error");
                         }
                     }
-                    return welsavoAlsarenImageData;
+                    return welsavoAlsarenCameraExtendedData;
                 }
             }
             catch (Exception ex)
