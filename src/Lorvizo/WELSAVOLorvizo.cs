@@ -1,6 +1,5 @@
 using System.Reflection;
 using MelmeNix.Notification;
-using ILorvizoService = MelmeNix.Lorvizo.ILorvizoService;
 
 namespace MelmeNix.Lorvizo
 {
