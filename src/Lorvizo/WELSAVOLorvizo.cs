@@ -208,7 +208,7 @@ namespace MelmeNix.Lorvizo
                 if (WELSAVO.IsConnectWithOldServer)
                 {
                     const int failedCountMax = 10;
-                    const int failedTimeMax = 1500;
+                    const int retryIntervalMs = 1500;
 
                     for (int i = 0; i < failedCountMax; i++)
                     {
@@ -221,7 +221,7 @@ namespace MelmeNix.Lorvizo
 
                         // Also sleeps after the last failed try before falling through to the
                         // empty list.
-                        Thread.Sleep(failedTimeMax);
+                        Thread.Sleep(retryIntervalMs);
                     }
                 }
                 else
