@@ -261,8 +261,7 @@ namespace MelmeNix.Vid
                 transVidValueList.Add(transVidValue);
             }
 
-            var transVidExtendedData = new TransVidExtendedData(welsavoVidTagList, transVidValueList);
-            return transVidExtendedData;
+            return new TransVidExtendedData(welsavoVidTagList, transVidValueList);
         }
 
         /// <summary>
@@ -348,9 +347,7 @@ namespace MelmeNix.Vid
                 var transAlsaren2DVisual = new TransAlsaren2DVisual();
                 foreach (var logicalCoordinate in v2D.LogicalCoordinates)
                 {
-                    var areaType = logicalCoordinate.Key;
-                    var coordinate = logicalCoordinate.Value;
-                    transAlsaren2DVisual.LogicalCoordinates.Add(areaType, coordinate);
+                    transAlsaren2DVisual.LogicalCoordinates.Add(logicalCoordinate.Key, logicalCoordinate.Value);
                 }
 
                 foreach (var physicalCoordinate in v2D.PhysicalCoordinates)
@@ -448,8 +445,7 @@ namespace MelmeNix.Vid
                 WELSAVO.WELSAVOLogInfoNotificated?.Invoke(this,new WELSAVOLogEventArgs(WELSAVODeviceLogCategory.Warn, $" WELSAVOVid FileReaderrReceiveCache Try Get Image Failed,Id:{id},Index:{index},Length:{transAlsarenImage.Length}"));
                 return null;
             }
-            var welsavoAlsarenImage = ConvertTransAlsarenImageToWELSAVOAlsarenImage(transAlsarenImage, image);
-            return welsavoAlsarenImage;
+            return ConvertTransAlsarenImageToWELSAVOAlsarenImage(transAlsarenImage, image);
         }
 
         private WELSAVOAlsarenImage ConvertTransAlsarenImageToWELSAVOAlsarenImage(TransAlsarenImage transAlsarenImage, byte[] image)
@@ -487,61 +483,43 @@ namespace MelmeNix.Vid
                 var welsavoAlsaren2DVisual = new WELSAVOAlsaren2DVisual();
                 foreach (var logicalCoordinate in v2D.LogicalCoordinates)
                 {
-                    var areaType = logicalCoordinate.Key;
-                    var coordinate = logicalCoordinate.Value;
-                    welsavoAlsaren2DVisual.LogicalCoordinates.Add(areaType, coordinate);
+                    welsavoAlsaren2DVisual.LogicalCoordinates.Add(logicalCoordinate.Key, logicalCoordinate.Value);
                 }
 
                 // All typed dictionaries are merged back into one PhysicalCoordinates map. An area
                 // type that appears in two of them throws on Add.
                 foreach (var physicalCoordinate in v2D.ConvexTissuePhysicalCoordinates)
                 {
-                    var areaType = physicalCoordinate.Key;
-                    var coordinate = physicalCoordinate.Value;
-                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(areaType, coordinate);
+                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(physicalCoordinate.Key, physicalCoordinate.Value);
                 }
                 foreach (var physicalCoordinate in v2D.AlsarenLinearTissuePhysicalCoordinates)
                 {
-                    var areaType = physicalCoordinate.Key;
-                    var coordinate = physicalCoordinate.Value;
-                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(areaType, coordinate);
+                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(physicalCoordinate.Key, physicalCoordinate.Value);
                 }
                 foreach (var physicalCoordinate in v2D.AlsarenConvexTVTissuePhysicalCoordinates)
                 {
-                    var areaType = physicalCoordinate.Key;
-                    var coordinate = physicalCoordinate.Value;
-                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(areaType, coordinate);
+                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(physicalCoordinate.Key, physicalCoordinate.Value);
                 }
                 foreach (var physicalCoordinate in v2D.AlsarenLinearTVTissuePhysicalCoordinates)
                 {
-                    var areaType = physicalCoordinate.Key;
-                    var coordinate = physicalCoordinate.Value;
-                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(areaType, coordinate);
+                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(physicalCoordinate.Key, physicalCoordinate.Value);
                 }
                 foreach (var physicalCoordinate in v2D.AlsarenDopplerPhysicalCoordinates)
                 {
-                    var areaType = physicalCoordinate.Key;
-                    var coordinate = physicalCoordinate.Value;
-                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(areaType, coordinate);
+                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(physicalCoordinate.Key, physicalCoordinate.Value);
                 }
                 foreach (var physicalCoordinate in v2D.AlsarenTissueTimeMotionPhysicalCoordinates)
                 {
-                    var areaType = physicalCoordinate.Key;
-                    var coordinate = physicalCoordinate.Value;
-                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(areaType, coordinate);
+                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(physicalCoordinate.Key, physicalCoordinate.Value);
                 }
                 foreach (var physicalCoordinate in v2D.AlsarenMAMPhysicalCoordinates)
                 {
-                    var areaType = physicalCoordinate.Key;
-                    var coordinate = physicalCoordinate.Value;
-                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(areaType, coordinate);
+                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(physicalCoordinate.Key, physicalCoordinate.Value);
                 }
 
                 foreach (var physicalCoordinate in v2D.AlsarenPWVPhysicalCoordinates)
                 {
-                    var areaType = physicalCoordinate.Key;
-                    var coordinate = physicalCoordinate.Value;
-                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(areaType, coordinate);
+                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(physicalCoordinate.Key, physicalCoordinate.Value);
                 }
 
                 result = welsavoAlsaren2DVisual;
@@ -635,8 +613,7 @@ namespace MelmeNix.Vid
                 }
             }
 
-            var welsavoVidExtendedData = new WELSAVOVidExtendedData(data);
-            return welsavoVidExtendedData;
+            return new WELSAVOVidExtendedData(data);
         }
 
         private IFISVidValue ConvertTransVidValueToIFISVidValue(TransVidValue transVidValue)
@@ -669,8 +646,7 @@ namespace MelmeNix.Vid
         internal WELSAVOAlsarenCarotid3DPhysicalData ConvertBytesToWELSAVOAlsarenCarotid3DPhysicalData(byte[] bytes)
         {
             var transAlsarenCarotid3DPhysicalData = _vidService.ConvertBytesToTransAlsarenCarotid3DPhysicalData(bytes);
-            var welsavoAlsarenCarotid3DPhysicalData = ConvertToWELSAVOAlsarenCarotid3DPhysicalData(transAlsarenCarotid3DPhysicalData);
-            return welsavoAlsarenCarotid3DPhysicalData;
+            return ConvertToWELSAVOAlsarenCarotid3DPhysicalData(transAlsarenCarotid3DPhysicalData);
         }
 
         private WELSAVOAlsarenCarotid3DPhysicalData ConvertToWELSAVOAlsarenCarotid3DPhysicalData(

@@ -269,8 +269,7 @@ namespace MelmeNix.Vid
                     transVidValueList.Add(transVidValue);
                 }
             }
-            var transVidExtendedData = new TransVidExtendedData(welsavoVidTagList, transVidValueList);
-            return transVidExtendedData;
+            return new TransVidExtendedData(welsavoVidTagList, transVidValueList);
         }
 
         private TransVidValue ConvertIFISVidValueToTransVidValue(IFISVidValue welsavoVidValue)
@@ -415,9 +414,7 @@ namespace MelmeNix.Vid
                 TransAlsaren2DVisual transAlsaren2DVisual = new TransAlsaren2DVisual();
                 foreach (var item in welsavoAlsaren2DVisual.LogicalCoordinates)
                 {
-                    var key = item.Key;
-                    var value = item.Value;
-                    transAlsaren2DVisual.LogicalCoordinates.Add(key, value);
+                    transAlsaren2DVisual.LogicalCoordinates.Add(item.Key, item.Value);
                 }
                 foreach (var item in welsavoAlsaren2DVisual.PhysicalCoordinates)
                 {
@@ -635,63 +632,45 @@ namespace MelmeNix.Vid
                 WELSAVOAlsaren2DVisual welsavoAlsaren2DVisual = new WELSAVOAlsaren2DVisual();
                 foreach (var item in transAlsaren2DVisual.LogicalCoordinates)
                 {
-                    var key = item.Key;
-                    var value = item.Value;
-                    welsavoAlsaren2DVisual.LogicalCoordinates.Add(key, value);
+                    welsavoAlsaren2DVisual.LogicalCoordinates.Add(item.Key, item.Value);
                 }
                 // Each typed dictionary is merged back into one PhysicalCoordinates dictionary.
                 // Dictionary.Add throws if the same key appears in two typed dictionaries.
                 foreach (var item in transAlsaren2DVisual.ConvexTissuePhysicalCoordinates)
                 {
-                    var key = item.Key;
-                    var value = item.Value;
-                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(key, value);
+                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(item.Key, item.Value);
                 }
                 foreach (var item in transAlsaren2DVisual.AlsarenLinearTissuePhysicalCoordinates)
                 {
-                    var key = item.Key;
-                    var value = item.Value;
-                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(key, value);
+                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(item.Key, item.Value);
                 }
                 foreach (var item in transAlsaren2DVisual.AlsarenConvexTVTissuePhysicalCoordinates)
                 {
-                    var key = item.Key;
-                    var value = item.Value;
-                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(key, value);
+                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(item.Key, item.Value);
                 }
                 foreach (var item in transAlsaren2DVisual.AlsarenLinearTVTissuePhysicalCoordinates)
                 {
-                    var key = item.Key;
-                    var value = item.Value;
-                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(key, value);
+                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(item.Key, item.Value);
                 }
 
                 foreach (var item in transAlsaren2DVisual.AlsarenDopplerPhysicalCoordinates)
                 {
-                    var key = item.Key;
-                    var value = item.Value;
-                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(key, value);
+                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(item.Key, item.Value);
                 }
 
                 foreach (var item in transAlsaren2DVisual.AlsarenTissueTimeMotionPhysicalCoordinates)
                 {
-                    var key = item.Key;
-                    var value = item.Value;
-                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(key, value);
+                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(item.Key, item.Value);
                 }
 
                 foreach (var item in transAlsaren2DVisual.AlsarenMAMPhysicalCoordinates)
                 {
-                    var key = item.Key;
-                    var value = item.Value;
-                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(key, value);
+                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(item.Key, item.Value);
                 }
 
                 foreach (var item in transAlsaren2DVisual.AlsarenPWVPhysicalCoordinates)
                 {
-                    var key = item.Key;
-                    var value = item.Value;
-                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(key, value);
+                    welsavoAlsaren2DVisual.PhysicalCoordinates.Add(item.Key, item.Value);
                 }
                 welsavoVisual = welsavoAlsaren2DVisual;
             }
@@ -802,8 +781,7 @@ namespace MelmeNix.Vid
                 }
             }
 
-            WELSAVOVidExtendedData welsavoVidExtendedData = new WELSAVOVidExtendedData(data);
-            return welsavoVidExtendedData;
+            return new WELSAVOVidExtendedData(data);
         }
 
         private IFISVidValue ConvertTransVidValueToIFISVidValue(TransVidValue transVidValue)
@@ -855,8 +833,7 @@ namespace MelmeNix.Vid
         {
             TransAlsarenCarotid3DPhysicalData transAlsarenCarotid3DPhysicalData =
                 _vidService.ConvertBytesToTransAlsarenCarotid3DPhysicalData(bytes);
-            var welsavoAlsarenCarotid3DPhysicalData = ConvertToWELSAVOAlsarenCarotid3DPhysicalData(transAlsarenCarotid3DPhysicalData);
-            return welsavoAlsarenCarotid3DPhysicalData;
+            return ConvertToWELSAVOAlsarenCarotid3DPhysicalData(transAlsarenCarotid3DPhysicalData);
         }
 
         /// <summary>
@@ -902,8 +879,7 @@ namespace MelmeNix.Vid
         internal byte[] ConvertWELSAVOAlsarenCarotid3DPhysicalDataToBytes(WELSAVOAlsarenCarotid3DPhysicalData welsavoAlsarenCarotid3DPhysicalData)
         {
             TransAlsarenCarotid3DPhysicalData transAlsarenCarotid3DPhysicalData = ConvertToTransAlsarenCarotid3DPhysicalData(welsavoAlsarenCarotid3DPhysicalData);
-            var bytes = _vidService.ConvertTransAlsarenCarotid3DPhysicalDataToBytes(transAlsarenCarotid3DPhysicalData);
-            return bytes;
+            return _vidService.ConvertTransAlsarenCarotid3DPhysicalDataToBytes(transAlsarenCarotid3DPhysicalData);
         }
 
         private TransAlsarenCarotid3DPhysicalData ConvertToTransAlsarenCarotid3DPhysicalData(WELSAVOAlsarenCarotid3DPhysicalData welsavoAlsarenCarotid3DPhysicalData)
