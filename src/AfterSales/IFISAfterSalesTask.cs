@@ -39,6 +39,6 @@ namespace MelmeNix.AfterSales
         string RestartInfo { get; set; }
 
         void SendProcessResultToServer(WELSAVOProcessResult welsavoProcessResult);
-        void SendRemoteMaintenanceResultToServer(WELSAVORemoteMaintenanceResult fitRemoteMaintenanceResult);
+        void SendRemoteMaintenanceResultToServer(WELSAVORemoteMaintenanceResult welsavoRemoteMaintenanceResult);
     }
 }

@@ -131,10 +131,10 @@ namespace MelmeNix.AfterSales
         /// <summary>
         /// WELSAVOAfterSalesTask
         /// </summary>
-        /// <param name="name">售后类型</param>
-        public WELSAVOAfterSalesTask(WELSAVORemoteMaintenanceType name)
+        /// <param name="type">售后类型</param>
+        public WELSAVOAfterSalesTask(WELSAVORemoteMaintenanceType type)
         {
-            Type = name;
+            Type = type;
         }
 
         /// <summary>
@@ -528,12 +528,12 @@ namespace MelmeNix.AfterSales
         /// <summary>
         /// 发送售后结果到服务器
         /// </summary>
-        /// <param name="fitRemoteMaintenanceResult">售后结果类</param>
-        public void SendRemoteMaintenanceResultToServer(WELSAVORemoteMaintenanceResult fitRemoteMaintenanceResult)
+        /// <param name="welsavoRemoteMaintenanceResult">售后结果类</param>
+        public void SendRemoteMaintenanceResultToServer(WELSAVORemoteMaintenanceResult welsavoRemoteMaintenanceResult)
         {
             try
             {
-                _afterSalesService.SendRemoteMaintenanceResultToServer(fitRemoteMaintenanceResult);
+                _afterSalesService.SendRemoteMaintenanceResultToServer(welsavoRemoteMaintenanceResult);
             }
             catch (Exception ex)
             {
