@@ -41,9 +41,9 @@ namespace MelmeNix.Test
                 {
                     case WELSAVONotificationType.WELSAVOTestStatusChanged:
 
-                        if (e.Params is FISVCloudServiceTestResult WELSAVOTestStatusArgs)
+                        if (e.Params is FISVCloudServiceTestResult testResult)
                         {
-                            HandleWELSAVOTestStatusChanged(WELSAVOTestStatusArgs);
+                            HandleWELSAVOTestStatusChanged(testResult);
                         }
                         break;
                     case WELSAVONotificationType.WELSAVOTestFinished:

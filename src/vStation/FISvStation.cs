@@ -67,9 +67,9 @@ namespace MelmeNix.vStation
             {
                 if (e.NotificationType == WELSAVONotificationType.FISvStationVidDataChanged)
                 {
-                    if (e.Params is WELSAVOVidDataChangedEventArgs eng)
+                    if (e.Params is WELSAVOVidDataChangedEventArgs vidDataChangedEventArgs)
                     {
-                        HandleFISvStationVidDataChanged(eng);
+                        HandleFISvStationVidDataChanged(vidDataChangedEventArgs);
                     }
                 }
             }
