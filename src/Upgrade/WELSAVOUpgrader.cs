@@ -66,14 +66,14 @@ namespace MelmeNix.Upgrade
             }
         }
 
-        private void HandleWELSAVOUpgradeDownloadProgressChanged(double paramterValue)
+        private void HandleWELSAVOUpgradeDownloadProgressChanged(double progressValue)
         {
 
-            if (paramterValue <= 1)
+            if (progressValue <= 1)
             {
-                DownloadProgressChanged?.Invoke(this, paramterValue);
+                DownloadProgressChanged?.Invoke(this, progressValue);
             }
-            else if (paramterValue == 2)
+            else if (progressValue == 2)
             {
 
                 try
@@ -119,7 +119,7 @@ namespace MelmeNix.Upgrade
                     _isUpgrading = false;
                 }
             }
-            else if (paramterValue == 3)
+            else if (progressValue == 3)
             {
                 try
                 {
@@ -135,7 +135,7 @@ namespace MelmeNix.Upgrade
                     _isUpgrading = false;
                 }
             }
-            else if (paramterValue == 4)
+            else if (progressValue == 4)
             {
                 try
                 {
