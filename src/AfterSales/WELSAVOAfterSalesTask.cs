@@ -258,7 +258,7 @@ namespace MelmeNix.AfterSales
         {
             _isDownloading = false;
             // Only the value 1 means success; every other integer counts as failure.
-            OnDownloadResultRaised(downloadResult == 1 ? true : false);
+            OnDownloadResultRaised(downloadResult == 1);
         }
 
         /// <summary>
