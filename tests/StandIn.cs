@@ -54,10 +54,12 @@ public sealed class StandIn : IDisposable
     /// <summary>Starts the helper as Android does and waits until its services answer.</summary>
     public void StartHelper()
     {
+        int ServicesUpLines() => File.Exists(Info.WELSAVOLogPath) ? File.ReadAllText(Info.WELSAVOLogPath).Split("Services up").Length - 1 : 0;
+        var upBefore = ServicesUpLines();
         _androidHelper = Process.Start(new ProcessStartInfo(Path.Combine(Folder, "WELSAVO.exe"), Info.WELSAVOLogPath) { UseShellExecute = false });
         // A connection made while the helper's HttpListener starts can crash it (the managed
-        // listener accepts before it is fully built), so it is called only once it logs it is up.
-        Assert.True(WaitFor(() => File.Exists(Info.WELSAVOLogPath) && File.ReadAllText(Info.WELSAVOLogPath).Contains("Services up")));
+        // listener accepts before it is fully built), so it is called only once this start logs it is up.
+        Assert.True(WaitFor(() => ServicesUpLines() > upBefore));
         Assert.True(WaitFor(() =>
         {
             try { Control.Recorded("none"); return true; } catch { return false; }
