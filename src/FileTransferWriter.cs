@@ -65,11 +65,7 @@ namespace MelmeNix
                     if (!Directory.Exists(StorageFolderPath))
                         return;
 
-                    while (File.Exists(welsavoFilePath))
-                    {
-                        currentTime = currentTime.AddMilliseconds(1);
-                        welsavoFilePath = Path.Combine(StorageFolderPath, currentTime.ToString("yyyyMMddHHmmss") + currentTime.Millisecond.ToString("D3") + ".welsavo");
-                    }
+                    welsavoFilePath = FreeWelsavoFilePath(currentTime);
 
                     using (FileStream fs = new FileStream(tempFilePath, FileMode.Create))
                     using (BinaryWriter writer = new BinaryWriter(fs))
@@ -86,6 +82,17 @@ namespace MelmeNix
                 FileHelper.DeleteFile(tempFilePath);
                 FileHelper.DeleteFile(welsavoFilePath);
             }
+        }
+
+        /// <summary>The .welsavo path named for the time, or for the next millisecond whose name is free.</summary>
+        private string FreeWelsavoFilePath(DateTime time)
+        {
+            string path;
+            while (File.Exists(path = Path.Combine(StorageFolderPath, time.ToString("yyyyMMddHHmmss") + time.Millisecond.ToString("D3") + ".welsavo")))
+            {
+                time = time.AddMilliseconds(1);
+            }
+            return path;
         }
 
         public void WriteToFileContinuous(byte[] byteImage)
@@ -113,11 +120,7 @@ namespace MelmeNix
                     if (Directory.GetFiles(StorageFolderPath, "*.welsavo").Length >= 5)
                         return;
 
-                    while (File.Exists(welsavoFilePath))
-                    {
-                        currentTime = currentTime.AddMilliseconds(1);
-                        welsavoFilePath = Path.Combine(StorageFolderPath, currentTime.ToString("yyyyMMddHHmmss") + currentTime.Millisecond.ToString("D3") + ".welsavo");
-                    }
+                    welsavoFilePath = FreeWelsavoFilePath(currentTime);
 
                     using (FileStream fs = new FileStream(tempFilePath, FileMode.Create))
                     using (BinaryWriter writer = new BinaryWriter(fs))
