@@ -24,9 +24,7 @@ public class AfterSalesTests
         var done = 0;
         // Progress arrives as JSON numbers; a comma-decimal culture on the library's threads must not misread them.
         var culture = CultureInfo.DefaultThreadCurrentCulture;
-        var commaDecimal = (CultureInfo)CultureInfo.InvariantCulture.Clone();
-        (commaDecimal.NumberFormat.NumberDecimalSeparator, commaDecimal.NumberFormat.NumberGroupSeparator) = (",", ".");
-        CultureInfo.DefaultThreadCurrentCulture = commaDecimal;
+        CultureInfo.DefaultThreadCurrentCulture = StandIn.CommaDecimalCulture();
         try
         {
             foreach (HostTask task in tasks)

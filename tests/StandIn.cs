@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Globalization;
 using System.Reflection;
 using JsonRpcLite.Network;
 using JsonRpcLite.Rpc;
@@ -78,6 +79,14 @@ public sealed class StandIn : IDisposable
     public DeviceStatus Logon(string account = "device01", string password = "pass01")
     {
         return Connect.Connect(new WELSAVOConnectionInfo(new WELSAVOServerInfo("127.0.0.1", 9100), new WELSAVOAccountInfo(account, password, true)));
+    }
+
+    /// <summary>A culture whose decimal separator is a comma and group separator a dot.</summary>
+    public static CultureInfo CommaDecimalCulture()
+    {
+        var commaDecimal = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        (commaDecimal.NumberFormat.NumberDecimalSeparator, commaDecimal.NumberFormat.NumberGroupSeparator) = (",", ".");
+        return commaDecimal;
     }
 
     public static bool WaitFor(Func<bool> condition, int milliseconds = 10000)

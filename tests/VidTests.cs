@@ -109,9 +109,7 @@ public class VidTests
         var bytes = data.ToBytes();
         // Read back where the decimal separator is a comma.
         var culture = CultureInfo.CurrentCulture;
-        var commaDecimal = (CultureInfo)CultureInfo.InvariantCulture.Clone();
-        (commaDecimal.NumberFormat.NumberDecimalSeparator, commaDecimal.NumberFormat.NumberGroupSeparator) = (",", ".");
-        CultureInfo.CurrentCulture = commaDecimal;
+        CultureInfo.CurrentCulture = StandIn.CommaDecimalCulture();
         WELSAVOVidExtendedData back;
         try
         {
